@@ -1,0 +1,23 @@
+using System;
+using System.Windows.Forms;
+
+public partial class AsyncButton : Button {
+    /// <summary>
+    /// Partial class; the click handler it wires up is defined in another part of this class.
+    /// </summary>
+    public AsyncButton()
+    {
+        this.Click += new System.EventHandler(button1_Click_1);
+    }
+    public uint GetELHandle()
+    {
+        return _elHandle;
+    }
+    public void SetELHandle(uint elHandle)
+    {
+        _elHandle = elHandle;
+    }
+
+
+    private uint _elHandle;
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace BribeRo.serviceinterfaces.packageinfo
+{
+    [Serializable]
+    public class PackageInfoContainer
+    {
+        public Byte[] Content { get; set; }
+                
+    }
+}

@@ -1,0 +1,111 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Xml;
+using System.Xml.Serialization;
+using com.quadaro.commons;
+
+namespace PelveRix
+{
+    public class SerializationUtil
+    {
+        const string TYPE="type";
+        const string NAME="name";
+        const string ROOT = "Root";
+
+        static private string UTF8ByteArrayToString(Byte[] characters)
+        {
+            UTF8Encoding encoding = new UTF8Encoding();
+            String constructedString = encoding.GetString(characters);
+            return (constructedString);
+        }
+
+        static private Byte[] StringToUTF8ByteArray(String pXmlString)
+        {
+            UTF8Encoding encoding = new UTF8Encoding();
+            Byte[] byteArray = encoding.GetBytes(pXmlString);
+            return byteArray;
+        }
+
+        //
+        // Serialize pObject to a string include with declaration of Assembly type.
+        static public string SerializeObject(object pObject)
+        {
+            if (pObject == null)
+            {
+                // we don't have a schema
+                return string.Empty;
+            }
+
+            try
+            {
+                string XmlizedString = null;
+                
+                // Begin serialization and return string
+                MemoryStream memoryStream = new MemoryStream();
+                XmlSerializer xs = new XmlSerializer(pObject.GetType());
+                XmlTextWriter xmlTextWriter = new XmlTextWriter(memoryStream, System.Text.Encoding.UTF8);
+                xs.Serialize(memoryStream, pObject);
+                memoryStream = (MemoryStream)xmlTextWriter.BaseStream;
+                XmlizedString = UTF8ByteArrayToString(memoryStream.ToArray());
+
+                // now we have to add a special attribute that will help generic deserialization
+                XmlDocument doc = new XmlDocument();
+                doc.LoadXml(XmlizedString);
+                XmlElement theOnlyRoot = doc.DocumentElement;
+                XmlElement newRoot = doc.CreateElement(ROOT);
+                newRoot.SetAttribute(NAME, theOnlyRoot.Name);
+                newRoot.SetAttribute(TYPE, pObject.GetType().FullName);
+                
+                string innerXml = theOnlyRoot.InnerXml;
+                newRoot.InnerXml = innerXml;
+                doc.RemoveChild(theOnlyRoot);
+                doc.AppendChild(newRoot);
+                XmlizedString = doc.InnerXml;
+                return XmlizedString;
+            }
+            catch (Exception e)
+            {
+                Log4NetHelper.LogInstance.Error(e);
+                throw e;
+            }
+        }
+
+        //
+        // Deserialize a string to assembly pObject with declaration of Assembly type.
+        static public void DeserializeObject(ref object pObject, string pXmlizedString)
+        {
+            try
+            {
+                // convert the tags back to original types
+                //
+                XmlDocument doc = new XmlDocument();
+                doc.XmlResolver = null;
+                doc.LoadXml(pXmlizedString);
+                XmlElement theOnlyRoot = doc.DocumentElement;
+
+                string newTag = pObject.GetType().Name;
+                XmlElement newRoot = doc.CreateElement(newTag);
+                string innerXml = theOnlyRoot.InnerXml;
+                newRoot.InnerXml = innerXml;
+                doc.RemoveChild(theOnlyRoot);
+                doc.AppendChild(newRoot);
+                pXmlizedString = doc.InnerXml;
+
+                
+                XmlSerializer xs = new XmlSerializer(pObject.GetType());
+                MemoryStream memoryStream = new MemoryStream(StringToUTF8ByteArray(pXmlizedString));
+                XmlTextWriter xmlTextWriter = new XmlTextWriter(memoryStream, System.Text.Encoding.UTF8);
+                object retValue = xs.Deserialize(memoryStream);
+                pObject = retValue;
+            }
+            catch (Exception e)
+            {
+                Log4NetHelper.LogInstance.Error(pXmlizedString, e);
+                throw e;
+            }
+        }
+
+    }
+
+}
