@@ -18,6 +18,9 @@ namespace ZaltaVex
             // Loaded can fire again whenever the control is re-added to the visual tree, so the
             // handler must tolerate running more than once.
             Loaded +=new RoutedEventHandler(StartControl_Loaded);
+            Screen.CloseMediaPlayer += OnCloseMediaPlayer;
+            gettingStartedMain.ShowWelcomeVideo += OnShowWelcomeVideoHandler;
+            gettingStartedMain.ShowPlatformTourVideo += OnShowPlatformTourVideoHandler;
         }
 
         //initialize Storyboards

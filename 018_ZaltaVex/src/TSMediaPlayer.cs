@@ -49,6 +49,9 @@ namespace ZaltaVex
 		public TSMediaPlayer()
 		{
 			this.InitializeComponent();
+			// The playback timer moves the position slider while a video plays.
+			timeLine.Interval = TimeSpan.FromMilliseconds(500);
+			timeLine.Tick += OnUpdateUI;
 			// Template children exist only once the control is loaded, so the lookup waits for
 			// Loaded.
 			Loaded += TSMediaPlayer_Loaded;
@@ -78,6 +81,7 @@ namespace ZaltaVex
 		{
 			this.mediaElementContent.Pause();
 			this.playingVideo = false;
+			timeLine.Stop();
 			
 			if( playButton != null )
 				playButton.Visibility = Visibility.Visible;
@@ -99,6 +103,7 @@ namespace ZaltaVex
 			}
 			
 			playingVideo = true;
+			timeLine.Start();
 			
 			if( playButton != null )
 				playButton.Visibility = Visibility.Hidden;
@@ -111,6 +116,7 @@ namespace ZaltaVex
 		{
 			this.mediaElementContent.Stop();
 			this.playingVideo = false;
+			timeLine.Stop();
 			
 			if( playButton != null )
 				playButton.Visibility = Visibility.Visible;
