@@ -74,10 +74,22 @@ public partial class AsyncLinkLabel : LinkLabel
         return value;
     }
 
-    /// <summary>
-    /// Declared for a setter that this region does not define.
-    /// </summary>
     delegate void SetLinkColorDelegate(Int32 color);
+
+    public void SetLinkColor(Int32 color)
+    {
+        if (this.InvokeRequired == true)
+        {
+            SetLinkColorDelegate del = new SetLinkColorDelegate(this.SetLinkColor);
+            object[] args = new object[1];
+            args[0] = color;
+            this.Invoke(del, args);
+        }
+        else
+        {
+            this.LinkColor = System.Drawing.Color.FromArgb(color);
+        }
+    }
     #endregion
 
     #region visited link color
@@ -99,10 +111,22 @@ public partial class AsyncLinkLabel : LinkLabel
         return value;
     }
 
-    /// <summary>
-    /// Declared for a setter that this region does not define.
-    /// </summary>
     delegate void SetVisitedLinkColorDelegate(Int32 color);
+
+    public void SetVisitedLinkColor(Int32 color)
+    {
+        if (this.InvokeRequired == true)
+        {
+            SetVisitedLinkColorDelegate del = new SetVisitedLinkColorDelegate(this.SetVisitedLinkColor);
+            object[] args = new object[1];
+            args[0] = color;
+            this.Invoke(del, args);
+        }
+        else
+        {
+            this.VisitedLinkColor = System.Drawing.Color.FromArgb(color);
+        }
+    }
     #endregion
 
     #region link visited

@@ -2,6 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Security;
+using static ELRte.NativeMethods;
 using elsystem.windows.forms;
 using ElObject = elsystem.Object;
 using ElColor = elsystem.drawing.Color;
@@ -9,10 +10,10 @@ using WinForms = System.Windows.Forms;
 
 internal unsafe partial class Module1
 {
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern uint FreeObject(ElObject* obj);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern void AssignObject(ElObject** target, ElObject* value);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
@@ -22,46 +23,46 @@ internal unsafe partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     public static extern bool IsFormShown(Form* form);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.ThisCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern sbyte* GetStringBuffer(NativeValue* value);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.ThisCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern NativeValue* CopyStringFromAnsi(NativeValue* value, sbyte* text);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.Cdecl), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern void* AllocateMemory(uint size);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern void* LocalFree(void* memory);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.Cdecl), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern void delete(void* p);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern uint RegisterWindowMessageA(sbyte* name);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.Cdecl), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern int strcpy_s(sbyte* destination, uint size, sbyte* source);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.Cdecl), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern void FreeMemory(void* p);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern int IsWindow(NativeWindowHandle* hWnd);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern int PostMessageA(NativeWindowHandle* hWnd, uint msg, uint wParam, int lParam);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public static extern void* AllocateBuffer(uint size);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.Cdecl), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern ELRte.IELRte* GetRuntime();
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.Cdecl), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern ELRte.IELLoader* GetLoader();
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern void ReleaseEvent(elsystem.ELEvent* ev);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
@@ -73,7 +74,7 @@ internal unsafe partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public static extern void SetControlPeer(Control* control, void* peer);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern uint GetObjectRefCount(ElObject* obj);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
@@ -82,10 +83,10 @@ internal unsafe partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public static extern CTlsString* CreateTlsString();
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern int TryGetArgumentError(sbyte* message, elsystem.ArgumentException** ppRetVal);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern uint GetObjectSize(ElObject* obj);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
@@ -94,7 +95,7 @@ internal unsafe partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public static extern void SetHiddenMsgWindow(Control* control, HiddenMsgWindow* window);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern int TryGetNullError(sbyte* message, elsystem.NullObjectException** ppRetVal);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
@@ -106,13 +107,13 @@ internal unsafe partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public static extern int GetColorValue(ElColor* color);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern void AddRefObject(ElObject* obj);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern void ResetObject(ElObject* obj);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern void ReleaseObject(ElObject* obj);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
@@ -211,34 +212,34 @@ internal unsafe partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public static extern LinkLabel* CreateLinkLabel(LinkLabel* p0, elsystem.nil_type* p1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern int GetMessageA(tagMSG* lpMsg, NativeWindowHandle* hWnd, uint wMsgFilterMin, uint wMsgFilterMax);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern HINSTANCE__* GetModuleHandleA(sbyte* moduleName);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern HICON__* LoadIconA(HINSTANCE__* instance, sbyte* iconName);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern int TranslateMessage(tagMSG* lpMsg);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern int MessageBoxA(NativeWindowHandle* hWnd, sbyte* text, sbyte* caption, uint type);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern void Sleep(uint milliseconds);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern int DispatchMessageA(tagMSG* lpMsg);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern int TryGetInvalidOperationError(sbyte* message, elsystem.InvalidOperationException** ppRetVal);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern int DestroyIcon(HICON__* icon);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.Cdecl), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
     public static extern bool IsNativeDllLoaded();
 
@@ -251,16 +252,16 @@ internal unsafe partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
     public static extern void* GetListViewItemTag(ListViewItem* item);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern int TryGetStringError(sbyte* text, elsystem.elString** ppRetVal);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern int TryGetIntError(int value, elsystem.elInt** ppRetVal);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern int GetVectorSize(elsystem.collections.Vector** vector);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+    [DllImport(Library, SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
     public static extern void AddVectorItem(elsystem.collections.Vector* vector, ElObject* item);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig), SuppressUnmanagedCodeSecurity]
@@ -297,7 +298,7 @@ internal unsafe partial class Module1
     internal static int AttachButtonPeer(Button* button)
     {
         AsyncButton peer = new AsyncButton();
-        peer.SetELHandle(button);
+        peer.SetELHandle((uint)button);
         SetControlPeer((Control*)button, GlobalHandle.ToHandle(peer));
         return 1;
     }
@@ -405,7 +406,7 @@ internal unsafe partial class Module1
     internal static int AttachCheckBoxPeer(CheckBox* checkBox)
     {
         AsyncCheckBox peer = new AsyncCheckBox();
-        peer.SetELHandle(checkBox);
+        peer.SetELHandle((uint)checkBox);
         SetControlPeer((Control*)checkBox, GlobalHandle.ToHandle(peer));
         return 1;
     }
@@ -485,7 +486,7 @@ internal unsafe partial class Module1
     internal static int AttachComboBoxPeer(ComboBox* comboBox)
     {
         AsyncComboBox peer = new AsyncComboBox();
-        peer.SetELHandle(comboBox);
+        peer.SetELHandle((uint)comboBox);
         SetControlPeer((Control*)comboBox, GlobalHandle.ToHandle(peer));
         return 1;
     }
@@ -1285,7 +1286,7 @@ internal unsafe partial class Module1
     internal static int AttachGroupBoxPeer(GroupBox* groupBox)
     {
         AsyncGroupBox peer = new AsyncGroupBox();
-        peer.SetELHandle(groupBox);
+        peer.SetELHandle((uint)groupBox);
         SetControlPeer((Control*)groupBox, GlobalHandle.ToHandle(peer));
         return 1;
     }
@@ -1308,7 +1309,7 @@ internal unsafe partial class Module1
     internal static int AttachLabelPeer(Label* label)
     {
         AsyncLabel peer = new AsyncLabel();
-        peer.SetELHandle(label);
+        peer.SetELHandle((uint)label);
         SetControlPeer((Control*)label, GlobalHandle.ToHandle(peer));
         return 1;
     }
@@ -1331,7 +1332,7 @@ internal unsafe partial class Module1
     internal static int AttachLinkLabelPeer(LinkLabel* linkLabel)
     {
         AsyncLinkLabel peer = new AsyncLinkLabel();
-        peer.SetELHandle(linkLabel);
+        peer.SetELHandle((uint)linkLabel);
         SetControlPeer((Control*)linkLabel, GlobalHandle.ToHandle(peer));
         return 1;
     }
@@ -1547,7 +1548,7 @@ internal unsafe partial class Module1
     internal static int AttachListViewPeer(ListView* listView)
     {
         AsyncListView peer = new AsyncListView();
-        peer.SetELHandle(listView);
+        peer.SetELHandle((uint)listView);
         SetControlPeer((Control*)listView, GlobalHandle.ToHandle(peer));
         return 1;
     }
@@ -1737,7 +1738,7 @@ internal unsafe partial class Module1
     internal static int AttachNumericUpDownPeer(NumericUpDown* numericUpDown)
     {
         AsyncNumericUpDown peer = new AsyncNumericUpDown();
-        peer.SetELHandle(numericUpDown);
+        peer.SetELHandle((uint)numericUpDown);
         SetControlPeer((Control*)numericUpDown, GlobalHandle.ToHandle(peer));
         return 1;
     }
@@ -1752,7 +1753,7 @@ internal unsafe partial class Module1
         AllocateNumericUpDown(ppRetVal);
         NumericUpDown* numericUpDown = *ppRetVal;
         AsyncNumericUpDown peer = new AsyncNumericUpDown();
-        peer.SetELHandle(numericUpDown);
+        peer.SetELHandle((uint)numericUpDown);
         SetControlPeer((Control*)numericUpDown, GlobalHandle.ToHandle(peer));
         ((AsyncNumericUpDown)GlobalHandle.ToObject(GetControlHandle((Control*)numericUpDown))).SetMinValue(minvalue);
         ((AsyncNumericUpDown)GlobalHandle.ToObject(GetControlHandle((Control*)numericUpDown))).SetMaxValue(maxvalue);
@@ -1858,6 +1859,11 @@ internal unsafe partial class Module1
         return ((AsyncNumericUpDown)GlobalHandle.ToObject(GetControlHandle((Control*)numericUpDown))).GetValue();
     }
 
+    internal static void SetNumericUpDownValue(NumericUpDown* numericUpDown, double value)
+    {
+        ((AsyncNumericUpDown)GlobalHandle.ToObject(GetControlHandle((Control*)numericUpDown))).SetValue(value);
+    }
+
     internal static void SetNumericUpDownMaximum(NumericUpDown* numericUpDown, double value)
     {
         ((AsyncNumericUpDown)GlobalHandle.ToObject(GetControlHandle((Control*)numericUpDown))).SetMaxValue(value);
@@ -1911,7 +1917,7 @@ internal unsafe partial class Module1
     internal static int AttachPanelPeer(Panel* panel)
     {
         AsyncPanel peer = new AsyncPanel();
-        peer.SetELHandle(panel);
+        peer.SetELHandle((uint)panel);
         SetControlPeer((Control*)panel, GlobalHandle.ToHandle(peer));
         return 1;
     }
@@ -1976,7 +1982,7 @@ internal unsafe partial class Module1
     internal static int AttachRadioButtonPeer(RadioButton* radioButton)
     {
         AsyncRadioButton peer = new AsyncRadioButton();
-        peer.SetELHandle(radioButton);
+        peer.SetELHandle((uint)radioButton);
         SetControlPeer((Control*)radioButton, GlobalHandle.ToHandle(peer));
         return 1;
     }
@@ -2049,7 +2055,7 @@ internal unsafe partial class Module1
     internal static int AttachTextBoxPeer(TextBox* textBox)
     {
         AsyncTextBox peer = new AsyncTextBox();
-        peer.SetELHandle(textBox);
+        peer.SetELHandle((uint)textBox);
         SetControlPeer((Control*)textBox, GlobalHandle.ToHandle(peer));
         return 1;
     }
