@@ -24,8 +24,8 @@ namespace QuadaRo.Patching
         // We need this to keep track of everything that's installed.
         private static SortedDictionary<Version, Info> allLocalSequences = new SortedDictionary<Version, Info>();
         /// <summary>
-        /// Reset to null on every refresh that finds the cache folder, even when nothing newer is
-        /// found.
+        /// Worked out again on every refresh that finds the cache folder, from every download in it
+        /// that is newer than the last installed patch.
         /// </summary>
         private static Info applicableLocalPatch = null;
 
@@ -99,20 +99,21 @@ namespace QuadaRo.Patching
                             {
                                 Info info = new Info(pkg);
                                 // We do want to compare with other downloaded patches and see if there's a newer one
-                                if (!allLocal.ContainsKey(info.Sequence))
+                                // Don't allow patches for other RTMs to be applicable
+                                if (info.RTMBuild == RTMBuild)
                                 {
-                                    // Don't allow patches for other RTMs to be applicable
-                                    if (info.RTMBuild == RTMBuild)
+                                    // Recorded before the "newer than installed" test, so
+                                    // older downloads still raise the highest known sequence
+                                    // used against the service.
+                                    if (!allLocal.ContainsKey(info.Sequence))
                                     {
-                                        // Recorded before the "newer than installed" test, so
-                                        // older downloads still raise the highest known sequence
-                                        // used against the service.
                                         allLocal.Add(info.Sequence, info);
-                                        // only consider the patches that are newer than the last installed one
-                                        if (lastInstalledSequence == null || info.Sequence > lastInstalledSequence)
-                                        {
-                                            newInPath.Add(info);
-                                        }
+                                    }
+                                    // only consider the patches that are newer than the last installed one;
+                                    // a download recorded by an earlier refresh still counts
+                                    if (lastInstalledSequence == null || info.Sequence > lastInstalledSequence)
+                                    {
+                                        newInPath.Add(info);
                                     }
                                 }
                             }
@@ -126,9 +127,8 @@ namespace QuadaRo.Patching
                     if (newInPath.Count > 0)
                     {
                         Version largestDownloaded = newInPath.Max(p => p.Sequence);
-                        // Sequences are unique within newInPath because allLocal rejects
-                        // duplicates, so SingleOrDefault cannot throw here.
-                        applicableLocal = newInPath.SingleOrDefault(p => p.Sequence == largestDownloaded);
+                        // Two files may carry the same sequence; the first of them is taken.
+                        applicableLocal = newInPath.First(p => p.Sequence == largestDownloaded);
                     }
                 }
             }
