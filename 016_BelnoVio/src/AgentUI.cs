@@ -140,7 +140,11 @@ namespace BelnoVio
             Info,
             Processing,
             Alert,
-            WorkingOffline
+            WorkingOffline,
+            // The names the agent's status dispatcher uses for the same states.
+            Finished = Info,
+            InProgress = Processing,
+            Error = Alert
         }
 
         private void statusBar_OnClickDetails()

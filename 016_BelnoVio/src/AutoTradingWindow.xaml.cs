@@ -24,7 +24,7 @@ namespace BelnoVio
 
         public void SelectAccount(string accountName)
         {
-            autoTradingSettingsControl.accountComboBox.SelectedIndex = 0;
+            autoTradingSettingsControl.accountComboBox.SelectedItem = accountName;
         }
         public string GetSelectedAccount()
         {

@@ -100,7 +100,7 @@ namespace BelnoVio
             control.Tag = itemInfo.ID;
             switch (itemInfo.status)
             {
-                case Status.Expiring:
+                case Status.ExpiringSoon:
                     control.alertImage.Visibility = System.Windows.Visibility.Visible;
                     control.expiringLink.Visibility = System.Windows.Visibility.Visible;
                     StringBuilder strBuilder = new StringBuilder();

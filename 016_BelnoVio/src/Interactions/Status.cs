@@ -5,7 +5,7 @@ namespace BelnoVio.Interactions
     /// <summary>
     /// Used to notify the user that something is downloading or some error happened.
     /// </summary>
-    public enum Status { Add, Remove, Error };
+    public enum Status { Add, Remove, Error, Active, Connecting, ExpiringSoon, Expired, Disabled };
 
     /// <summary>
     /// Each UI item that shows up in a download dialog is represented by this class. You could
@@ -15,7 +15,7 @@ namespace BelnoVio.Interactions
     public class Info
     {
         /// <summary>
-        /// Status of this item: Add, Remove or Error.
+        /// Status of this item.
         /// </summary>
         public Status status;
         public string name;
