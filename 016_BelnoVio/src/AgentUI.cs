@@ -140,11 +140,7 @@ namespace BelnoVio
             Info,
             Processing,
             Alert,
-            WorkingOffline,
-            // The names the agent's status dispatcher uses for the same states.
-            Finished = Info,
-            InProgress = Processing,
-            Error = Alert
+            WorkingOffline
         }
 
         private void statusBar_OnClickDetails()
