@@ -31,5 +31,10 @@ namespace ELISOLATEDSERVICESLib
         /// </summary>
         [DispId(4), MethodImpl(MethodImplOptions.InternalCall)]
         public virtual extern int SynchronizeStrategyNetwork([MarshalAs(UnmanagedType.BStr)] string items, [MarshalAs(UnmanagedType.BStr)] out string missingItems, [MarshalAs(UnmanagedType.BStr)] string xpathList, [MarshalAs(UnmanagedType.BStr)] string WHType, [MarshalAs(UnmanagedType.BStr)] string itemName);
+        [DispId(3), MethodImpl(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.BStr)]
+        public virtual extern string get_ExtendedProperties(int WHType, int ProgId);
+        [DispId(3), MethodImpl(MethodImplOptions.InternalCall)]
+        public virtual extern void set_ExtendedProperties(int WHType, int ProgId, [MarshalAs(UnmanagedType.BStr)] string pVal);
     }
 }

@@ -31,5 +31,14 @@ namespace ELISOLATEDSERVICESLib
         /// </summary>
         [DispId(4), MethodImpl(MethodImplOptions.InternalCall)]
         int SynchronizeStrategyNetwork([MarshalAs(UnmanagedType.BStr)] string items, [MarshalAs(UnmanagedType.BStr)] out string missingItems, [MarshalAs(UnmanagedType.BStr)] string xpathList, [MarshalAs(UnmanagedType.BStr)] string WHType, [MarshalAs(UnmanagedType.BStr)] string itemName);
+        /// <summary>
+        /// The indexed ExtendedProperties property (the item's extended-properties XML), as its
+        /// get and put accessors.
+        /// </summary>
+        [DispId(3), MethodImpl(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.BStr)]
+        string get_ExtendedProperties(int WHType, int ProgId);
+        [DispId(3), MethodImpl(MethodImplOptions.InternalCall)]
+        void set_ExtendedProperties(int WHType, int ProgId, [MarshalAs(UnmanagedType.BStr)] string pVal);
     }
 }

@@ -941,7 +941,7 @@ namespace PelveRix
                     int readBytes = fs.Read(info, 0, info.Length);
 
                     // Verify that the stream doesn't have more information
-                    int offset = 0;
+                    int offset = readBytes;
                     // The loop runs only when the first Read returned fewer bytes than the file
                     // length. A short stream ends in EndOfStreamException and a null result.
                     int remainingBytes = info.Length - readBytes;

@@ -97,14 +97,14 @@ namespace PelveRix
                     // missing path leaves the log unchanged; a failing Load after this point
                     // leaves it empty.
                     Clear();
+                    Init();
                     xmlDoc.Load(path);
                     // The first "log" element in document order becomes the root; if the file has
                     // none, elem is null and the Name check throws, which the catch logs and
                     // rethrows.
                     XmlNodeList nodes = xmlDoc.GetElementsByTagName("log");
                     XmlElement elem = (XmlElement)nodes.Item(0);
-                    // TopItem here is the fresh root Init made, but Clear has just set topItem to
-                    // null, so this dereference throws unless Init runs in between.
+                    // TopItem here is the fresh root that Init made after Clear.
                     if (elem.Name == TopItem.Type.ToString())
                         topItem.Load(elem);
                 }

@@ -241,7 +241,7 @@ namespace PelveRix.EasyLanguage
                         // the form XmlSerializer produces.
                         string inputString = "<ArrayOfIMPEXPITEM xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance' xmlns:xsd='http://www.w3.org/2001/XMLSchema'/>";
                         string retXml;
-                        retVal = elis.Import(filePath, workarea, inputString, "IMPEXPITEM", out retXml);
+                        retVal = elis.ImportSourceCode(filePath, workarea, inputString, "IMPEXPITEM", out retXml);
                         if (retVal)
                         {
                             System.Xml.Serialization.XmlSerializer ser = new System.Xml.Serialization.XmlSerializer(typeof(List<IMPEXPITEM>));

@@ -241,11 +241,10 @@ namespace PelveRix.IO
             switch (result)
             {
                 case PersistResult.Retry:
-                    // Save retries go through asyncLoad, so a pending load retry and a save retry
-                    // replace each other's target.
-                    this.asyncLoad.Target = this.Save;
-                    this.asyncLoad.Parameters = null;
-                    this.asyncLoad.Delay("Retrying...Save", retryInMilliseconds);
+                    // Save retries go through asyncSave, so they leave a pending load retry alone.
+                    this.asyncSave.Target = this.Save;
+                    this.asyncSave.Parameters = null;
+                    this.asyncSave.Delay("Retrying...Save", retryInMilliseconds);
                     break;
                 default:
                     break;

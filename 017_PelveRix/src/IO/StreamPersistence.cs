@@ -69,7 +69,9 @@ namespace PelveRix.IO
         {
             MemoryStream mem = null;
 
-            using (BinaryReader br = new BinaryReader(stream))
+            // Read from the start, and leave the caller's stream open.
+            stream.Position = 0;
+            using (BinaryReader br = new BinaryReader(stream, Encoding.UTF8, true))
             {
                 MemoryStream ms = new MemoryStream();
                 byte[] bytes = new byte[1024];

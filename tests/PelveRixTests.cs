@@ -1,0 +1,155 @@
+using System;
+using System.IO;
+using System.Security.Cryptography;
+using System.Threading;
+using System.Xml;
+using PelveRix;
+using PelveRix.IO;
+using Xunit;
+
+namespace Tests
+{
+    public class PersistedSample
+    {
+        public string Name;
+        public int Count;
+    }
+
+    public class PelveRixTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "PelveRixTests-" + Guid.NewGuid());
+
+        public PelveRixTests() { Directory.CreateDirectory(dir); }
+
+        public void Dispose() { Directory.Delete(dir, true); }
+
+        [Fact]
+        public void SettingsAreWrittenAndReadBack()
+        {
+            Settings written = new Settings { Path = dir };
+            written.SetValue("Server", "localhost");
+            written.SetValue("Retries", 3);
+            written.Save();
+
+            Settings read = new Settings { Path = dir };
+            Assert.True(read.Load());
+            Assert.Equal("localhost", read.GetValueAsString("Server"));
+            Assert.Equal(3, read.GetValueAsInt("Retries"));
+            Assert.Equal(7, read.GetValueAsInt("Missing", 7));
+        }
+
+        [Fact]
+        public void AFileChangedOnDiskRaisesChangedWithTheOldAndNewObject()
+        {
+            string path = Path.Combine(dir, "sample.xml");
+            PersistAndSync<PersistedSample> synced = new PersistAndSync<PersistedSample>(
+                new FilePersistence<PersistedSample>(path), new FileSynchronizer<PersistedSample>(path));
+            synced.Object.Name = "old";
+            synced.Save();
+
+            PersistedSample before = null, after = null;
+            ManualResetEvent changed = new ManualResetEvent(false);
+            synced.Changed += (b, a) => { if (a.Name == "new" && !changed.WaitOne(0)) { before = b; after = a; changed.Set(); } };
+
+            // Someone else writes the file.
+            new FilePersistence<PersistedSample>(path).Save(new PersistedSample { Name = "new" });
+
+            Assert.True(changed.WaitOne(20000));
+            Assert.Equal("old", before.Name);
+            Assert.Equal("new", after.Name);
+        }
+
+        /// <summary>A persistence that asks for a retry of its first loads and of its first save.</summary>
+        private class RetryingPersistence : PersistAndSync<PersistedSample>.Persistence
+        {
+            public int Loads, Saves;
+
+            public override PersistAndSync<PersistedSample>.PersistResult Load(out PersistedSample targetObject)
+            {
+                targetObject = new PersistedSample();
+                return ++Loads < 5 ? PersistAndSync<PersistedSample>.PersistResult.Retry : PersistAndSync<PersistedSample>.PersistResult.Succeded;
+            }
+
+            public override PersistAndSync<PersistedSample>.PersistResult Save(PersistedSample targetObject)
+            {
+                return ++Saves < 2 ? PersistAndSync<PersistedSample>.PersistResult.Retry : PersistAndSync<PersistedSample>.PersistResult.Succeded;
+            }
+        }
+
+        [Fact]
+        public void ASaveRetryLeavesAPendingLoadRetryGoing()
+        {
+            RetryingPersistence persistence = new RetryingPersistence();
+            PersistAndSync<PersistedSample> synced = new PersistAndSync<PersistedSample>(persistence);
+            synced.Save();
+
+            for (int i = 0; i < 200 && (persistence.Loads < 5 || persistence.Saves < 2); i++)
+                Thread.Sleep(25);
+            Assert.Equal(5, persistence.Loads);
+            Assert.Equal(2, persistence.Saves);
+        }
+
+        [Fact]
+        public void AStreamPersistenceLoadsWhatItSavedOnAFileStream()
+        {
+            using (FileStream stream = new FileStream(Path.Combine(dir, "stream.xml"), FileMode.Create, FileAccess.ReadWrite))
+            {
+                StreamPersistence<PersistedSample> persistence = new StreamPersistence<PersistedSample>(stream);
+                persistence.Save(new PersistedSample { Name = "streamed", Count = 2 });
+
+                PersistedSample loaded;
+                Assert.Equal(PersistAndSync<PersistedSample>.PersistResult.Succeded, persistence.Load(out loaded));
+                Assert.Equal("streamed", loaded.Name);
+                Assert.Equal(2, loaded.Count);
+                Assert.True(stream.CanWrite);
+            }
+        }
+
+        [Fact]
+        public void SerializationUtilRoundTripsAnObject()
+        {
+            string xml = SerializationUtil.SerializeObject(new PersistedSample { Name = "one", Count = 1 });
+            Assert.Contains("<Root name=\"PersistedSample\" type=\"Tests.PersistedSample\"", xml);
+
+            object read = new PersistedSample();
+            SerializationUtil.DeserializeObject(ref read, xml);
+            Assert.Equal("one", ((PersistedSample)read).Name);
+            Assert.Equal(1, ((PersistedSample)read).Count);
+        }
+
+        [Fact]
+        public void ALogIsSavedAndLoaded()
+        {
+            string path = Path.Combine(dir, "log.xml");
+            Log log = new Log();
+            Log.Item task = new Log.Item(Log.Item.Types.task, "download", "package 7");
+            log.TopItem.AddItem(task);
+            task.AddItem(new Log.Item(Log.Item.Types.job, "import", "eld file"));
+            task.AddAttribute("result", "ok");
+            log.Save(path);
+
+            Log loaded = new Log();
+            loaded.Load(path);
+            Log.Item loadedTask = Assert.Single(loaded.TopItem.Items);
+            Assert.Equal(Log.Item.Types.task, loadedTask.Type);
+            Assert.Equal("package 7", loadedTask.Description);
+            Assert.Equal("ok", loadedTask.Attributes["result"].value);
+            Assert.Equal("import", Assert.Single(loadedTask.Items).Name);
+        }
+
+        [Fact]
+        public void AnXmlElementIsEncryptedAndDecryptedWithAValidKey()
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml("<settings><item name=\"password\">secret</item></settings>");
+            TripleDES tripleDes = TripleDES.Create();
+
+            GeneralUtils.EncryptXmlDocument(doc, (XmlElement)doc.DocumentElement.FirstChild, tripleDes.Key, tripleDes.IV, CipherMode.CBC, PaddingMode.PKCS7);
+            Assert.DoesNotContain("secret", doc.OuterXml);
+
+            GeneralUtils.DecryptXmlDocument(doc, tripleDes.Key, tripleDes.IV, CipherMode.CBC, PaddingMode.PKCS7);
+            Assert.Equal("<settings><item name=\"password\">secret</item></settings>", doc.OuterXml);
+            Assert.Throws<CriticalException>(() => GeneralUtils.DecryptXmlDocument(doc, tripleDes.Key, tripleDes.IV, CipherMode.CBC, PaddingMode.PKCS7));
+        }
+    }
+}
