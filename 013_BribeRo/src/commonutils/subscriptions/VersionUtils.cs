@@ -6,8 +6,9 @@ using BribeRo.datacontracts.subscriptions;
 using System.Xml;
 using System.Xml.Serialization;
 using System.IO;
-using ELProgramItems = PelveRix.EasyLanguage.Services.ELProgramItems;
-using ELProgramItem = PelveRix.EasyLanguage.Services.ELProgramItem;
+using ELProgramItems = PelveRix.Services.ELProgramItems;
+using ELProgramItem = PelveRix.Services.ELProgramItem;
+using Services = PelveRix.Services;
 using BribeRo.datacontracts;
 using PelveRix.EasyLanguage;
 
