@@ -336,19 +336,19 @@ namespace QuadaRo.Domain.OX.Managed {
 
             switch (sender.ToString()) {
                 // A new last price recomputes Change as last minus previous, but only once
-                // Previous has been created. With last 10.50 and previous 10.00, Change becomes
+                // Previous holds a value. With last 10.50 and previous 10.00, Change becomes
                 // 0.50.
                 case "Last" :
                     // The operator subtracts the wrappers themselves, so this relies on
                     // SimpleValueProperty defining subtraction between two wrappers. _last is
                     // never null here because it raised this notice.
-                    if (_previous != null)
+                    if (_previous != null && _previous.HasValue)
                         Change.Value = _last - _previous;
                     break;
                 // The same difference is recomputed from the other side, so whichever of Last and
                 // Previous arrives second fills in Change.
                 case "Previous":
-                    if (_last != null)
+                    if (_last != null && _last.HasValue)
                         Change.Value = _last - _previous;
                     break;
                 default :

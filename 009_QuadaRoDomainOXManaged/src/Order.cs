@@ -570,9 +570,11 @@ namespace QuadaRo.Domain.OX.Managed
         /// Resolves a Price into a number from its PriceType. For Off it is the stored value
         /// itself; for the other modes it comes from the live Bid, Ask or Last in MarketData,
         /// optionally moved by an offset. A null price yields 0. A PriceType with no case here also
-        /// yields 0, so adding an AutoPrice member without a case silently prices at zero.
+        /// yields 0, so adding an AutoPrice member without a case silently prices at zero. A
+        /// reference price is not followed back to the price being resolved or to the one that
+        /// led to it (from), so a loop of references ends with the offset alone.
         /// </summary>
-        private double CalculateEffectivePrice(Price price)
+        private double CalculateEffectivePrice(Price price, Price from = null)
         {
             if (price == null) return 0;
 
@@ -686,6 +688,19 @@ namespace QuadaRo.Domain.OX.Managed
                     returnPrice = MarketData.Last + delta;
                     break;
 
+                // Delta is delta ticks from the order's own side, where Join rests: the Bid for
+                // buyers and the Ask for sellers.
+                case AutoPrice.Delta:
+                    if ((OrderAction)OrderAction == Managed.OrderAction.Buy || (OrderAction)OrderAction == Managed.OrderAction.Cover)
+                    {
+                        returnPrice = MarketData.Bid + delta;
+                    }
+                    else
+                    {
+                        returnPrice = MarketData.Ask + delta;
+                    }
+                    break;
+
                 // DeltaStop is delta ticks relative to the current stop price. If the stop has no
                 // value, only delta is returned, which is an offset and not a price.
                 case AutoPrice.DeltaStop:
@@ -694,25 +709,23 @@ namespace QuadaRo.Domain.OX.Managed
                     if (_stopPrice.HasValue)
                     {            
                         // A plain stop is added as is. An auto-priced stop is resolved through
-                        // this method first. If the stop itself is DeltaStop, this recursion does
-                        // not end.
+                        // this method first.
                         if (_stopPrice.Value.PriceType == AutoPrice.Off)
                             returnPrice += (double)_stopPrice.Value;
-                        else
-                            returnPrice += CalculateEffectivePrice(_stopPrice);
+                        else if (!ReferenceEquals(_stopPrice.Value, price) && !ReferenceEquals(_stopPrice.Value, from))
+                            returnPrice += CalculateEffectivePrice(_stopPrice, price);
                     }
                     break;
 
                 // This works the same way as DeltaStop, but it is relative to the if-touch price.
-                // An if-touch price set to DeltaLIT recurses without end.
                 case AutoPrice.DeltaLIT:
                     returnPrice = delta;
                     if (_iftouchPrice.HasValue)
                     {
                         if (_iftouchPrice.Value.PriceType == AutoPrice.Off)
                             returnPrice += (double)_iftouchPrice.Value;
-                        else
-                            returnPrice += CalculateEffectivePrice(_iftouchPrice);
+                        else if (!ReferenceEquals(_iftouchPrice.Value, price) && !ReferenceEquals(_iftouchPrice.Value, from))
+                            returnPrice += CalculateEffectivePrice(_iftouchPrice, price);
                     }
                     break;
 
@@ -752,9 +765,19 @@ namespace QuadaRo.Domain.OX.Managed
                     }
                     break;
 
+                case AutoPrice.DeltaD:
+                    if ((OrderAction)OrderAction == Managed.OrderAction.Buy || (OrderAction)OrderAction == Managed.OrderAction.Cover)
+                    {
+                        returnPrice = MarketData.Bid + price.Value;
+                    }
+                    else
+                    {
+                        returnPrice = MarketData.Ask + price.Value;
+                    }
+                    break;
+
                 // This is the absolute-offset form of DeltaStop. The same fallback to the bare
-                // offset applies, and so does the same risk of recursing when the stop is itself
-                // DeltaStopD.
+                // offset applies.
                 case AutoPrice.DeltaStopD:
                     returnPrice = price.Value;
                     // The _stopPrice.HasValue means "Not clean and not stale"
@@ -762,21 +785,20 @@ namespace QuadaRo.Domain.OX.Managed
                     {
                         if (_stopPrice.Value.PriceType == AutoPrice.Off)
                             returnPrice += (double)_stopPrice.Value;
-                        else
-                            returnPrice += CalculateEffectivePrice(_stopPrice);
+                        else if (!ReferenceEquals(_stopPrice.Value, price) && !ReferenceEquals(_stopPrice.Value, from))
+                            returnPrice += CalculateEffectivePrice(_stopPrice, price);
                     }
                     break;
 
-                // This is the absolute-offset form of DeltaLIT. An if-touch price that is itself
-                // DeltaLITD recurses without end.
+                // This is the absolute-offset form of DeltaLIT.
                 case AutoPrice.DeltaLITD:
                     returnPrice = price.Value;
                     if (_iftouchPrice.HasValue)
                     {
                         if (_iftouchPrice.Value.PriceType == AutoPrice.Off)
                             returnPrice += (double)_iftouchPrice.Value;
-                        else
-                            returnPrice += CalculateEffectivePrice(_iftouchPrice);
+                        else if (!ReferenceEquals(_iftouchPrice.Value, price) && !ReferenceEquals(_iftouchPrice.Value, from))
+                            returnPrice += CalculateEffectivePrice(_iftouchPrice, price);
                     }
                     break;
             }

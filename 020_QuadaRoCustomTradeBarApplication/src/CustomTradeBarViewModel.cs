@@ -70,7 +70,7 @@ namespace QuadaRo.CustomTradeBar.Applications.ViewModels
             Quantity = (Int32)Order.Quantity;
             _modelInterface.GetOrderActions(out _actions);
             _modelInterface.GetOrderTypes(out _orderTypes);
-            _modelInterface.GetPreferences(ref _preferences);
+            _modelInterface.GetPreferences(out _preferences);
             _modelInterface.GetAccounts(out _accounts);
             _accountListViewModel = new AccountListViewModel();
             this.ManageAccounts(_accounts);
@@ -349,7 +349,7 @@ namespace QuadaRo.CustomTradeBar.Applications.ViewModels
                 if (_accountListViewModel != value)
                 {
                     _accountListViewModel = value;
-                    this.NotifyPropertyChanged("AccountListViewModel");
+                    this.NotifyPropertyChanged("AccountList");
                 }
             }
         }
@@ -412,7 +412,7 @@ namespace QuadaRo.CustomTradeBar.Applications.ViewModels
                     // BuyState accepts only buy-side actions and throws on any sell action.
                     // SellState below mirrors this for buy actions. A model value of the wrong
                     // side therefore throws inside the event handler.
-                    if (value == OrderAction.sell || value == OrderAction.sellshort)
+                    if (value == OrderAction.Sell || value == OrderAction.Short)
                     {
                         throw new Exception("Wrong BuyState OrderAction");
                     }
@@ -432,7 +432,7 @@ namespace QuadaRo.CustomTradeBar.Applications.ViewModels
             {
                 if (_sellState != value)
                 {
-                    if (value == OrderAction.buy || value == OrderAction.buytoplug)
+                    if (value == OrderAction.Buy || value == OrderAction.Cover)
                     {
                         throw new Exception("Wrong SellState OrderAction");
                     }
@@ -584,13 +584,13 @@ namespace QuadaRo.CustomTradeBar.Applications.ViewModels
             // For currency instruments the side picked in the toolbar chooses between BuyState and
             // SellState, so the order goes out with the specific buy or sell variant chosen in the
             // UI. Other asset classes send the toolbar's action unchanged.
-            if (this.Order.MarketData.Category.Value == (long)AssetType.Curr
-                && (Properties.PropertyBag.Action.Value == OrderAction.buy
-                || Properties.PropertyBag.Action.Value == OrderAction.buytoplug))
+            if (this.Order.MarketData.Category.Value == (long)AssetType.Forex
+                && (Properties.PropertyBag.Action.Value == OrderAction.Buy
+                || Properties.PropertyBag.Action.Value == OrderAction.Cover))
             {
                 this.Order.OrderAction.Value = this.BuyState;
             }
-            else if (this.Order.MarketData.Category.Value == (long)AssetType.Curr)
+            else if (this.Order.MarketData.Category.Value == (long)AssetType.Forex)
             {
                 this.Order.OrderAction.Value = this.SellState;
             }
@@ -603,23 +603,22 @@ namespace QuadaRo.CustomTradeBar.Applications.ViewModels
             this.Order.Quantity.Value = this.DetermineQuantity();
 
             // With a limit order, the price source comes from the button's properties. For the
-            // "WithOffset" modes the limit value holds the offset itself, not a price. For
+            // offset modes the limit value holds the offset itself, not a price. For
             // example, an Offset of 0.05 stores 0.05, and the model applies it to the reference
             // price.
-            if (Properties.PropertyBag.Type == OrderType.limit)
+            if (Properties.PropertyBag.Type == OrderType.Limit)
             {
                 this.Order.LimitPrice.Value.PriceType = Properties.PropertyBag.AutoPrice;
-                if (Properties.PropertyBag.AutoPrice != AutoPrice.nothing)
+                if (Properties.PropertyBag.AutoPrice != AutoPrice.Off)
                 {
-                    if (Properties.PropertyBag.AutoPrice == AutoPrice.AskWithOffset
-                    || Properties.PropertyBag.AutoPrice == AutoPrice.BidWithOffset
-                    || Properties.PropertyBag.AutoPrice == AutoPrice.LastWithOffset
-                    || Properties.PropertyBag.AutoPrice == AutoPrice.ShortAskWithOffset
-                    || Properties.PropertyBag.AutoPrice == AutoPrice.InSidePlugWithOffset
-                    || Properties.PropertyBag.AutoPrice == AutoPrice.InSideShortPlugWithOffset
-                    || Properties.PropertyBag.AutoPrice == AutoPrice.OutSidePlugWithOffset
-                    || Properties.PropertyBag.AutoPrice == AutoPrice.OutSideShortPlugWithOffset
-                    || Properties.PropertyBag.AutoPrice == AutoPrice.PlugWithOffset)
+                    // The quote plus offset, inside or outside the spread, and the order's own
+                    // side plus offset; the model's modes serve buy and short sale alike.
+                    if (Properties.PropertyBag.AutoPrice == AutoPrice.DeltaAsk
+                    || Properties.PropertyBag.AutoPrice == AutoPrice.DeltaBid
+                    || Properties.PropertyBag.AutoPrice == AutoPrice.DeltaLast
+                    || Properties.PropertyBag.AutoPrice == AutoPrice.Improve
+                    || Properties.PropertyBag.AutoPrice == AutoPrice.HitTakePlus
+                    || Properties.PropertyBag.AutoPrice == AutoPrice.Delta)
                     {
                         this.Order.LimitPrice.Value.Value = (double)Properties.PropertyBag.Offset;
                     }
