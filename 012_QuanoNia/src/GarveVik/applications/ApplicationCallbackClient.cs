@@ -4,7 +4,6 @@ using BribeRo.datacontracts;
 using BribeRo.serviceinterfaces;
 using BribeRo.commonutils;
 using com.quadaro.commons;
-using BribeRo.datacontracts.messages;
 using PelveRix;
 
 namespace GarveVik.applications

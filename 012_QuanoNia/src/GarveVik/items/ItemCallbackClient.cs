@@ -1,7 +1,6 @@
 using BribeRo.datacontracts.subscriptions;
 using PelveRix;
 using System.ServiceModel;
-using BribeRo.datacontracts.params_;
 using BribeRo.datacontracts;
 using BribeRo.serviceinterfaces.subscriptions;
 using log4net;

@@ -229,6 +229,9 @@ namespace QuanoNia.Client
                         GarveVik.applications.ApplicationClient.Instance.OnSubscriptionsProcessed +=
                             new GarveVik.applications.ApplicationCallbackClient.delOnSubscriptionsProcessed(Instance_OnSubscriptionsProcessed);
 
+                        GarveVik.applications.ApplicationClient.Instance.OnFeedStatusChanged +=
+                            new GarveVik.applications.ApplicationCallbackClient.delOnFeedStatusChanged(Instance_OnFeedStatusChanged);
+
                         initialized = true;
                     }
                 }
@@ -284,14 +287,10 @@ namespace QuanoNia.Client
             }
             else
             {
-                throw new CriticalException("SessionInitialized is null");
+                throw new CriticalException("ReceivedPackageInfo is null");
             }
         }
 
-        /// <summary>
-        /// Not subscribed in SubscribeToEvents, so FeedStatusChanged is raised only if this is
-        /// wired elsewhere.
-        /// </summary>
         void Instance_OnFeedStatusChanged(int feedStatus)
         {
             if (m_FeedStatusChanged != null)
@@ -311,7 +310,7 @@ namespace QuanoNia.Client
             }
             else
             {
-                throw new CriticalException("SessionInitialized is null");
+                throw new CriticalException("SessionChanged is null");
             }
         }
 
@@ -330,6 +329,16 @@ namespace QuanoNia.Client
                 }
 
                 return m_Session;
+            }
+        }
+        #endregion
+
+        #region Status
+        public string Status
+        {
+            get
+            {
+                return GarveVik.applications.ApplicationClient.Instance.getStatus();
             }
         }
         #endregion

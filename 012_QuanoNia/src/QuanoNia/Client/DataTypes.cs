@@ -1,7 +1,6 @@
 namespace QuanoNia.Client
 {
     using QuanoNia.COM;
-    using QuadaRoCommonLibrary;
 
     /// <summary>
     /// These delegate signatures mirror the IApplicationEvents methods with the same names, so
