@@ -79,9 +79,14 @@ namespace GarveVik.commons
 
         public void ExecuteT<T>(object[] parameters) where T : DelegateRunner, new()
         {
-            // The list is not locked or copied here, so adding or removing a delegate while the
-            // query is being read can make the enumeration throw.
-            var tds = delegateList.Select(
+            // A copy is taken under the lock, because runners remove failed delegates while this
+            // query is still being read.
+            List<Delegate> delegates;
+            lock (lockList)
+            {
+                delegates = new List<Delegate>(delegateList);
+            }
+            var tds = delegates.Select(
                                      i =>
                                      {
                                          T t =
