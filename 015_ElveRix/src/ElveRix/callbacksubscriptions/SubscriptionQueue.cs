@@ -8,7 +8,7 @@ using System.Threading;
 using BribeRo.serviceinterfaces;
 using ElveRix.applications;
 using System.Reflection;
-using PelveRix.DelegateUtils;
+using PelveRix;
 
 
 namespace ElveRix.callbacksubscriptions
@@ -33,7 +33,7 @@ namespace ElveRix.callbacksubscriptions
         Dictionary<string, List<Message>> internalQueue = new Dictionary<string, List<Message>>();
         private Object lockNotification = new Object();
         private System.Reflection.MethodInfo method;
-        private NoParameter delpush = null;
+        private DelegateUtils.NoParameter delpush = null;
         private Object pushLock = new Object();
 
         public SubscriptionQueue(string callbackMethodName)
@@ -45,7 +45,7 @@ namespace ElveRix.callbacksubscriptions
         }
         public string CallbackMethodName { get; set; }
         public string ClientID { get; set; }
-        public void notifyCallbacks(object[] parameters)
+        public void notifyCallbacks(params object[] parameters)
         {
             Log4NetHelper.LogInstance.Debug(string.Format("notifiying {0} with {1} parameters", CallbackMethodName, parameters.Length));
 
@@ -81,7 +81,7 @@ namespace ElveRix.callbacksubscriptions
             // finishes.
             if (delpush == null)
             {
-                delpush = new NoParameter(_pushNotifications);
+                delpush = new DelegateUtils.NoParameter(_pushNotifications);
                 delpush.BeginInvoke(pushDone, null);
             }
         }

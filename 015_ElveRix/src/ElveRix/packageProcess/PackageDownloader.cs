@@ -10,9 +10,7 @@ using StrategyNetworkProxy.proxies.packageservice;
 using System.ServiceModel;
 using com.quadaro.commons;
 using com.quadaro.strategynetwork.proxies.packageservice;
-using StrategyNetworkProxy.proxies.userdataservice;
 using BribeRo.datacontracts.subscriptions;
-using BribeRo.exceptions;
 using BribeRo.serviceinterfaces.subscriptions;
 using BribeRo.commonutils;
 using BribeRo.commonutils.subscriptions;
@@ -90,8 +88,8 @@ namespace ElveRix.packageProcess
 
         private void AsynchProcessSubscription(int sessionID, Strategy version)
         {	
-	        if (version.StatusValue.Equals(VersionStatus.NEEDTOBEDOWNLOADED)
-	                || version.StatusValue.Equals(VersionStatus.ERROR))
+	        if (version.StatusValue.Equals(VersionStatus.Pending)
+	                || version.StatusValue.Equals(VersionStatus.Error))
 	        {
 		        ProcessingPackage del = ProcessPackage;
                 Interlocked.Increment(ref counter);
@@ -180,7 +178,7 @@ namespace ElveRix.packageProcess
                 if (version.StatusID == 3/*ReadyToCompile*/)
                 {
                     // modify the status	
-                    ItemSingleton.Instance.UpdateStatus(version, VersionStatus.READY);
+                    ItemSingleton.Instance.UpdateStatus(version, VersionStatus.Ready);
                     needToDownload = false;
                 }
                 else
@@ -195,10 +193,10 @@ namespace ElveRix.packageProcess
                         if (arealreadyy)
                         {
                             // modify the status	
-                            ItemSingleton.Instance.UpdateStatus(version, VersionStatus.READY);
+                            ItemSingleton.Instance.UpdateStatus(version, VersionStatus.Ready);
                             needToDownload = false;
                         }
-                        else if (version.StatusValue.Equals(VersionStatus.NEEDTOBEDOWNLOADED))
+                        else if (version.StatusValue.Equals(VersionStatus.Pending))
                         {
                             if (sessionID.Equals(getLastSessionID()))
                             {
@@ -206,7 +204,7 @@ namespace ElveRix.packageProcess
                             }
                             needToDownload = false;
                             // modify the status	
-                            ItemSingleton.Instance.UpdateStatus(version, VersionStatus.READY);
+                            ItemSingleton.Instance.UpdateStatus(version, VersionStatus.Ready);
                             Trace.TraceInformation("DOWNLOADED ALREADY: " + version.Name + " ->STATUS: " + version.StatusValue.ToString());
                         }
                     }
@@ -296,7 +294,7 @@ namespace ElveRix.packageProcess
                     Guid UUID = downloadkey.UUID;
                     Thread.Sleep(1000);
 
-                    for (int iRetries =0; packageItem == null && iRetries < MaxRetries; )
+                    for (int iRetries =0; packageItem == null && iRetries < MaxRetries; iRetries++)
                     {
                         try
                         {
@@ -307,7 +305,7 @@ namespace ElveRix.packageProcess
 
                             Log4NetHelper.LogInstance.Warn(ex.Message);
                             Trace.TraceWarning(ex.Message);
-                            Trace.TraceInformation("Retrying call iteration " + iRetries++);
+                            Trace.TraceInformation("Retrying call iteration " + iRetries);
                             packageItem = null;
                             int timeToSleep = (int)ex.Detail.WaitForNextAttempt.TotalMilliseconds;
                             Thread.Sleep(timeToSleep);
@@ -359,8 +357,8 @@ namespace ElveRix.packageProcess
                 }
                 try
                 {
-                    if (version.StatusValue.Equals(VersionStatus.NEEDTOBEDOWNLOADED)
-                        || version.StatusValue.Equals(VersionStatus.ERROR))
+                    if (version.StatusValue.Equals(VersionStatus.Pending)
+                        || version.StatusValue.Equals(VersionStatus.Error))
                     {
                         if (needToDownload(sessionID, version))
                         {
@@ -394,7 +392,7 @@ namespace ElveRix.packageProcess
             {
                 Trace.TraceInformation("processing strategy " + version.Name);
                 // modify the status	
-                ItemSingleton.Instance.UpdateStatus(version, VersionStatus.INEXECUTION);
+                ItemSingleton.Instance.UpdateStatus(version, VersionStatus.Downloading);
                 Trace.TraceInformation("downloading package for strategy " + version.Name);
                 PackageItem packageItem = getPackageItem(version.StrategyID);
                 Trace.TraceInformation("package for strategy " + version.Name + " has been downloaded");
@@ -420,13 +418,13 @@ namespace ElveRix.packageProcess
                     // modify the status
                     if (sessionID.Equals(getLastSessionID()))
                     {
-                        ItemSingleton.Instance.UpdateStatus(version, VersionStatus.READY);
+                        ItemSingleton.Instance.UpdateStatus(version, VersionStatus.Ready);
                     }
                 }
             }
             catch (Exception ex)
             {
-                ItemSingleton.Instance.UpdateStatus(version, VersionStatus.ERROR);
+                ItemSingleton.Instance.UpdateStatus(version, VersionStatus.Error);
                 Log4NetHelper.LogInstance.Error("Error processing the package " + ex.Message, ex);
                 Trace.TraceError("Error processing the package", ex, this);
             }

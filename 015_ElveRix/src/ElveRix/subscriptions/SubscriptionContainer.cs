@@ -1,6 +1,5 @@
 using System;
 using BribeRo.datacontracts.subscriptions;
-using com.quadaro.networklibrary;
 using StrategyNetworkProxy.proxies.subscriptionservice;
 
 

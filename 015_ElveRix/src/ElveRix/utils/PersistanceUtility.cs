@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.IO;
 using com.quadaro.commons;
+using PelveRix;
 
 namespace ElveRix.utils
 {
@@ -12,7 +13,7 @@ namespace ElveRix.utils
         /// </summary>
         internal static void storeObject(object obj, string filename)
         {
-            string serialized = ReflectionHelper.SerializeObject(obj);
+            string serialized = SerializationUtil.SerializeObject(obj);
             string encrypted = EncryptionHelper.Encrypt(serialized);
             File.WriteAllText(filename, encrypted);
         }
@@ -33,7 +34,7 @@ namespace ElveRix.utils
                 // reversing the order used in storeObject.
                 string encrypted = File.ReadAllText(filename);
                 string serialized = EncryptionHelper.Decrypt(encrypted);
-                ReflectionHelper.DeserializeObject(ref obj, serialized);                
+                SerializationUtil.DeserializeObject(ref obj, serialized);                
             }
             else
             {

@@ -1,0 +1,372 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.ServiceModel;
+using System.Threading;
+using BribeRo.commonutils;
+using BribeRo.datacontracts.subscriptions;
+using BribeRo.serviceinterfaces;
+using BribeRo.serviceinterfaces.packageinfo;
+using com.quadaro.commons;
+using ElveRix;
+using ElveRix.applications;
+using ElveRix.callbacksubscriptions;
+using ElveRix.subscriptions;
+using Microsoft.Win32;
+using PelveRix;
+using StrategyNetworkProxy.proxies.packageservice;
+using StrategyNetworkProxy.proxies.reasonstatusservice;
+using StrategyNetworkProxy.proxies.subscriptionservice;
+using Xunit;
+
+// The agent's singletons, the platform's install folder (GeneralUtils, registry) and the
+// subscription service's client endpoint are shared by every test class, so the classes run one
+// at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// The Strategy Network as the agent reaches it: its subscription, package and reason status
+    /// services on this machine (the endpoints of tests/app.config), and the platform's install
+    /// folder.
+    /// </summary>
+    public class StrategyNetwork : IDisposable
+    {
+        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
+        public class SubscriptionService : IStrategyNetworkSubscriptionService
+        {
+            private Subscription[] list = new Subscription[0];
+            private Guid changeControlSessionId = Guid.NewGuid();
+            public int ListCalls;
+
+            /// <summary>A new list comes with a new change-control session ID.</summary>
+            public Subscription[] List
+            {
+                set { list = value; changeControlSessionId = Guid.NewGuid(); }
+            }
+
+            public SubscriptionListWithChangeControlSessionId getSubscriptionListWithChangeControlSessionId(UserID user)
+            {
+                ListCalls++;
+                return new SubscriptionListWithChangeControlSessionId { ChangeControlSessionId = changeControlSessionId, SubscriptionList = list };
+            }
+
+            public bool AreChanges(Guid id) { return id != changeControlSessionId; }
+            public Subscription[] getSubscriptionList(UserID user) { throw new NotSupportedException(); }
+            public Subscription[] getSubscriptionChangesList(Guid id) { throw new NotSupportedException(); }
+        }
+
+        /// <summary>Package info while Info is set; packages are never ready to be read.</summary>
+        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
+        public class PackageService : IStrategyNetworkPackageService
+        {
+            public byte[] Info;
+            public ConcurrentDictionary<Guid, int> Downloads = new ConcurrentDictionary<Guid, int>();
+            public ConcurrentDictionary<Guid, int> GetPackageCalls = new ConcurrentDictionary<Guid, int>();
+
+            public PackageItem getPackageInfo2(string ELVersion)
+            {
+                if (Info == null)
+                    throw new FaultException("The package service is not available");
+                return new PackageItem { Content = Info };
+            }
+
+            public DownloadKey startDownloadingPackage(PackageRequest request)
+            {
+                Guid key = Guid.NewGuid();
+                Downloads[key] = request.StrategyID;
+                return new DownloadKey { UUID = key };
+            }
+
+            public PackageItem getPackage(Guid downloadingID)
+            {
+                GetPackageCalls.AddOrUpdate(downloadingID, 1, (key, calls) => calls + 1);
+                return null;
+            }
+
+            public PackageItem getFullPackage(PackageRequest request) { throw new NotSupportedException(); }
+            public PackageItem getPackageInfo(string ELVersion) { throw new NotSupportedException(); }
+        }
+
+        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
+        public class ReasonStatusService : IStrategyNetworkReasonStatusService
+        {
+            public ReasonStatus[] getAllReasonStatuses()
+            {
+                return new[]
+                {
+                    new ReasonStatus { Type = 1, Label = "Normal", Time = 0 },
+                    new ReasonStatus { Type = 3, Label = "Expired", Content = "This subscription has expired.", Time = 5 }
+                };
+            }
+        }
+
+        public readonly string Dir = Path.Combine(Path.GetTempPath(), "ElveRixTests-" + Guid.NewGuid());
+        public readonly SubscriptionService Subscriptions = new SubscriptionService();
+        public readonly PackageService Packages = new PackageService();
+        private readonly List<ServiceHost> hosts = new List<ServiceHost>();
+        private readonly string key;
+
+        public StrategyNetwork()
+        {
+            Directory.CreateDirectory(Dir);
+            File.WriteAllText(Path.Combine(Dir, "tsconfig.ini"), "[Settings]\nCurrentConfiguration = 10.00.15\n");
+            GeneralUtils.SetCommonFilesPath(Dir);
+            key = GeneralUtils.GetRegistryRootKey() + GeneralUtils.GetActiveConfiguration();
+            using (RegistryKey version = Registry.LocalMachine.CreateSubKey(key))
+                version.SetValue("RootDirectory", Dir + "\\");
+
+            // The EasyLanguage version that the platform's native orshr20.dll would report.
+            typeof(ApplicationSingleton).GetField("m_ELVersion", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ApplicationSingleton.Instance, 10);
+
+            host(Subscriptions, typeof(IStrategyNetworkSubscriptionService), "http://127.0.0.1:18731/subscriptions");
+            host(Packages, typeof(IStrategyNetworkPackageService), "http://127.0.0.1:18751/packages");
+            host(new ReasonStatusService(), typeof(IStrategyNetworkReasonStatusService), "http://127.0.0.1:18752/reasonstatuses");
+        }
+
+        private void host(object service, Type contract, string address)
+        {
+            ServiceHost serviceHost = new ServiceHost(service, new Uri(address));
+            serviceHost.AddServiceEndpoint(contract, new BasicHttpBinding(), "");
+            serviceHost.Open();
+            hosts.Add(serviceHost);
+        }
+
+        public string SessionDirectory(int sessionID)
+        {
+            return DirectoryUtil.getSessionDirectory(DirectoryUtil.targetSession, sessionID);
+        }
+
+        /// <summary>
+        /// Sets the session and waits until the agent's handlers, attached before this one, have
+        /// seen the change.
+        /// </summary>
+        public void SetSession(int sessionID)
+        {
+            ManualResetEvent changed = new ManualResetEvent(false);
+            ApplicationSingleton.OnSessionChanged handler = id => { if (id == sessionID) changed.Set(); };
+            ApplicationSingleton.Instance.SessionChanged += handler;
+            ApplicationSingleton.Instance.setSessionID(sessionID);
+            Assert.True(changed.WaitOne(10000));
+            ApplicationSingleton.Instance.SessionChanged -= handler;
+        }
+
+        public static Subscription Subscription(string item, string name, string number, int strategyID, int statusID = 1)
+        {
+            return new Subscription { ItemName = item, Name = name, Number = number, StrategyID = strategyID, StatusID = statusID, Expiration = new DateTime(2031, 1, 1) };
+        }
+
+        public void Dispose()
+        {
+            hosts.ForEach(serviceHost => serviceHost.Close());
+            Registry.LocalMachine.DeleteSubKeyTree(key);
+            Directory.Delete(Dir, true);
+        }
+    }
+
+    public class ElveRixTests : IClassFixture<StrategyNetwork>
+    {
+        private readonly StrategyNetwork network;
+
+        public ElveRixTests(StrategyNetwork network) { this.network = network; }
+
+        [Fact]
+        public void ASubscriptionCheckTurnsTheSubscriptionsIntoItemsAndVersions()
+        {
+            network.Subscriptions.List = new[]
+            {
+                StrategyNetwork.Subscription("Trend Suite", "Trend Entry", "1", 501),
+                StrategyNetwork.Subscription("Trend Suite", "Trend Entry", "2", 502),
+                StrategyNetwork.Subscription("Swing Pack", "Swing", "1", 503, 3)
+            };
+            List<string> itemsAdded = new List<string>();
+            ConcurrentQueue<string> downloads = new ConcurrentQueue<string>(), statuses = new ConcurrentQueue<string>();
+            ItemSingleton.delItemChanged onItemAdded = item => itemsAdded.Add(item.Name);
+            ItemSingleton.delVersionDownloadChanged onDownload = (session, item, version) => downloads.Enqueue(session + " " + version.StrategyID);
+            ItemSingleton.delVersionStatusChanged onStatus = (version, status) => statuses.Enqueue(version.StrategyID + " " + status);
+            ItemSingleton.Instance.ItemAdded += onItemAdded;
+            ItemSingleton.Instance.VersionDownloadAdded += onDownload;
+            ItemSingleton.Instance.VersionStatusUpdated += onStatus;
+            try
+            {
+                network.SetSession(1501);
+                new Schedueler().Execute();
+            }
+            finally
+            {
+                ItemSingleton.Instance.ItemAdded -= onItemAdded;
+                ItemSingleton.Instance.VersionDownloadAdded -= onDownload;
+                ItemSingleton.Instance.VersionStatusUpdated -= onStatus;
+            }
+
+            Assert.Equal(new[] { "Trend Suite", "Swing Pack" }, itemsAdded);
+            Assert.Equal(new[] { "1501 501", "1501 502", "1501 503" }, downloads.Take(3));
+            Assert.Equal(new[] { "501 Pending", "502 Pending", "503 Pending" }, statuses.Where(status => status.EndsWith("Pending")));
+
+            List<Item> items = ItemSingleton.Instance.getCurrentItems();
+            Assert.True(ItemSingleton.Instance.SubscriptionReceived());
+            Strategy second = items[0].Versions[1];
+            Assert.Same(items[0], second.Item);
+            Assert.Equal(Path.Combine(network.SessionDirectory(1501), "Trend Suite", "2"), second.Directory);
+            Assert.True(ItemSingleton.newSubscriptions(1501));
+            Assert.True(File.Exists(Path.Combine(network.SessionDirectory(1501), "Subscriptions.trk")));
+            // The version with status ID 3 has that reason status from the reason status service.
+            Assert.Equal("Expired", ItemSingleton.Instance.getStatusByID(items[1].Versions[0].StatusID).Label);
+        }
+
+        [Fact]
+        public void ALaterCheckFollowsTheChangesOfTheSubscriptionList()
+        {
+            network.SetSession(1502);
+            network.Subscriptions.List = new[]
+            {
+                StrategyNetwork.Subscription("Range Kit", "Range", "1", 601),
+                StrategyNetwork.Subscription("Range Kit", "Range", "2", 602),
+                StrategyNetwork.Subscription("Gap Pack", "Gap", "1", 603)
+            };
+            ItemSingleton.Instance.processSubscriptionInformation();
+            ItemSingleton.resetNewSubscriptions(1502);
+
+            // No changes: the list is not fetched again.
+            int listCalls = network.Subscriptions.ListCalls;
+            ItemSingleton.Instance.processSubscriptionInformation();
+            Assert.Equal(listCalls, network.Subscriptions.ListCalls);
+            Assert.False(ItemSingleton.newSubscriptions(1502));
+
+            network.Subscriptions.List = new[] { StrategyNetwork.Subscription("Range Kit", "Range", "2", 602, 3) };
+            List<string> events = new List<string>();
+            ItemSingleton.delItemChanged onUpdated = item => events.Add("updated " + item.Name);
+            ItemSingleton.delItemChanged onRemoved = item => events.Add("removed " + item.Name);
+            ItemSingleton.delVersionDownloadChanged onVersionUpdated = (session, item, version) => events.Add("version updated " + version.StrategyID);
+            ItemSingleton.delVersionDownloadChanged onVersionRemoved = (session, item, version) => events.Add("version removed " + version.StrategyID);
+            ItemSingleton.Instance.ItemUpdated += onUpdated;
+            ItemSingleton.Instance.ItemRemoved += onRemoved;
+            ItemSingleton.Instance.VersionDownloadUpdated += onVersionUpdated;
+            ItemSingleton.Instance.VersionDowloadRemoved += onVersionRemoved;
+            try
+            {
+                ItemSingleton.Instance.processSubscriptionInformation();
+            }
+            finally
+            {
+                ItemSingleton.Instance.ItemUpdated -= onUpdated;
+                ItemSingleton.Instance.ItemRemoved -= onRemoved;
+                ItemSingleton.Instance.VersionDownloadUpdated -= onVersionUpdated;
+                ItemSingleton.Instance.VersionDowloadRemoved -= onVersionRemoved;
+            }
+
+            Assert.Equal(new[] { "version updated 602", "version removed 601", "updated Range Kit", "version removed 603", "removed Gap Pack" }, events);
+            Item rangeKit = Assert.Single(ItemSingleton.Instance.getCurrentItems());
+            Assert.Equal(3, Assert.Single(rangeKit.Versions).StatusID);
+            Assert.True(ItemSingleton.newSubscriptions(1502));
+        }
+
+        [Fact]
+        public void APackageThatNeverBecomesReadyEndsTheDownloadInError()
+        {
+            ConcurrentQueue<VersionStatus> statuses = new ConcurrentQueue<VersionStatus>();
+            ManualResetEvent failed = new ManualResetEvent(false);
+            ItemSingleton.delVersionStatusChanged onStatus = (version, status) =>
+            {
+                if (version.StrategyID != 701) return;
+                statuses.Enqueue(status);
+                if (status == VersionStatus.Error) failed.Set();
+            };
+            ItemSingleton.Instance.VersionStatusUpdated += onStatus;
+            try
+            {
+                network.SetSession(1503);
+                network.Subscriptions.List = new[] { StrategyNetwork.Subscription("Breakout Kit", "Breakout", "1", 701) };
+                ItemSingleton.Instance.processSubscriptionInformation();
+                Assert.True(failed.WaitOne(30000));
+            }
+            finally
+            {
+                ItemSingleton.Instance.VersionStatusUpdated -= onStatus;
+            }
+
+            Assert.Equal(new[] { VersionStatus.Pending, VersionStatus.Downloading, VersionStatus.Error }, statuses.ToArray());
+            Guid download = network.Packages.Downloads.Single(pair => pair.Value == 701).Key;
+            Assert.Equal(5, network.Packages.GetPackageCalls[download]);
+        }
+
+        [CallbackBehavior(ConcurrencyMode = ConcurrencyMode.Multiple, UseSynchronizationContext = false)]
+        public class ApplicationCallback : IApplicationCallback
+        {
+            public BlockingCollection<string> Notices = new BlockingCollection<string>();
+            public void OnSessionChanged(int newID) { Notices.Add("session " + newID); }
+            public void OnFeedStatusChanged(int feedStatus) { Notices.Add("feed " + feedStatus); }
+            public void OnSubscriptionsProcessed() { }
+            public void OnApplicationClosing() { }
+        }
+
+        [Fact]
+        public void SessionAndFeedStatusChangesReachTheSubscribedApplicationClients()
+        {
+            ServiceHost host = new ServiceHost(typeof(ApplicationServer), new Uri("net.tcp://127.0.0.1:18753/ApplicationServer"));
+            host.AddServiceEndpoint(typeof(IApplicationServer), new NetTcpBinding(SecurityMode.None), "");
+            host.Open();
+            ApplicationCallback callback = new ApplicationCallback();
+            DuplexChannelFactory<IApplicationServer> factory = new DuplexChannelFactory<IApplicationServer>(new InstanceContext(callback),
+                new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://127.0.0.1:18753/ApplicationServer"));
+            try
+            {
+                factory.CreateChannel().Subscribe("ElveRixTests");
+                SpinWait.SpinUntil(() => SubscriptionManagerRepository<IApplicationCallback>.Instance.getAllCallbacks().Any(pair => pair.Key == "ElveRixTests"), 10000);
+
+                ApplicationSingleton.Instance.setSessionID(1504);
+                int feedStatus = ApplicationSingleton.Instance.getFeedStatus() == 3 ? 4 : 3;
+                ApplicationSingleton.Instance.setFeedStatus(feedStatus);
+
+                string notice;
+                List<string> notices = new List<string>();
+                while (notices.Count < 2 && callback.Notices.TryTake(out notice, 10000))
+                    notices.Add(notice);
+                Assert.Equal(new[] { "session 1504", "feed " + feedStatus }, notices.OrderByDescending(n => n));
+            }
+            finally
+            {
+                factory.Abort();
+                host.Close();
+            }
+        }
+
+        [Fact]
+        public void APackageInfoRequestTheServiceCannotAnswerIsAnsweredFromTheStoredCopy()
+        {
+            byte[] info = { 7, 1, 5, 9 };
+            network.Packages.Info = info;
+            Directory.CreateDirectory(network.SessionDirectory(1505));
+            network.SetSession(1505);
+
+            Assert.Equal(info, PackageInfoSingleton.Instance.ObtainMissingInformation("first", 1505));
+            // Validation.trk holds the package info encrypted.
+            string stored = File.ReadAllText(Path.Combine(network.SessionDirectory(1505), "Validation.trk"));
+            Assert.Contains("PackageInfoContainer", EncryptionHelper.Decrypt(stored));
+            Assert.DoesNotContain("PackageInfoContainer", stored);
+
+            // The service fails, and the session is entered again, so the info is fetched again.
+            network.Packages.Info = null;
+            network.SetSession(1506);
+            network.SetSession(1505);
+            BlockingCollection<byte[]> received = new BlockingCollection<byte[]>();
+            PackageInfoSingleton.delReceivedInfo onReceived = (uniqueID, information) => { if (uniqueID == "second") received.Add(information); };
+            PackageInfoSingleton.Instance.OnReceivedInfo += onReceived;
+            try
+            {
+                PackageInfoSingleton.Instance.Request("second");
+                byte[] answer;
+                Assert.True(received.TryTake(out answer, 20000));
+                Assert.Equal(info, answer);
+            }
+            finally
+            {
+                PackageInfoSingleton.Instance.OnReceivedInfo -= onReceived;
+            }
+        }
+    }
+}
