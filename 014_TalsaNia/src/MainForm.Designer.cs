@@ -22,6 +22,8 @@ namespace TalsaNia
             this.contextMenuStripTray = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.launchLogWindowToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.launchDashboardToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.exitToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.notifyIconTray = new System.Windows.Forms.NotifyIcon(this.components);
             this.contextMenuShowNotifications.SuspendLayout();
             this.contextMenuStripTray.SuspendLayout();
             this.SuspendLayout();
@@ -43,9 +45,10 @@ namespace TalsaNia
             // 
             this.contextMenuStripTray.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.launchLogWindowToolStripMenuItem,
-            this.launchDashboardToolStripMenuItem});
+            this.launchDashboardToolStripMenuItem,
+            this.exitToolStripMenuItem});
             this.contextMenuStripTray.Name = "contextMenuStripTray";
-            this.contextMenuStripTray.Size = new System.Drawing.Size(184, 48);
+            this.contextMenuStripTray.Size = new System.Drawing.Size(184, 70);
             // 
             // launchLogWindowToolStripMenuItem
             // 
@@ -61,6 +64,22 @@ namespace TalsaNia
             this.launchDashboardToolStripMenuItem.Size = new System.Drawing.Size(183, 22);
             this.launchDashboardToolStripMenuItem.Text = "Launch Dashboard";
             this.launchDashboardToolStripMenuItem.Click += new System.EventHandler(this.launchDashboardToolStripMenuItem_Click);
+            // 
+            // exitToolStripMenuItem
+            // 
+            this.exitToolStripMenuItem.Name = "exitToolStripMenuItem";
+            this.exitToolStripMenuItem.Size = new System.Drawing.Size(183, 22);
+            this.exitToolStripMenuItem.Text = "Exit";
+            this.exitToolStripMenuItem.Click += new System.EventHandler(this.exitToolStripMenuItem_Click);
+            // 
+            // notifyIconTray
+            // 
+            this.notifyIconTray.ContextMenuStrip = this.contextMenuStripTray;
+            this.notifyIconTray.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
+            this.notifyIconTray.Text = "Strategy Network Services";
+            this.notifyIconTray.Visible = true;
+            this.notifyIconTray.BalloonTipClicked += new System.EventHandler(this.notifyIconTray_BalloonTipClicked);
+            this.notifyIconTray.DoubleClick += new System.EventHandler(this.notifyIconTray_DoubleClick);
             // 
             // MainForm
             // 
@@ -90,5 +109,7 @@ namespace TalsaNia
         private System.Windows.Forms.ContextMenuStrip contextMenuStripTray;
         private System.Windows.Forms.ToolStripMenuItem launchDashboardToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem launchLogWindowToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem exitToolStripMenuItem;
+        private System.Windows.Forms.NotifyIcon notifyIconTray;
     }
 }

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Threading;
 using System.Windows.Forms;
 using com.quadaro.commons;
-using BribeRo.datacontracts.configuration;
 using BribeRo.datacontracts.enumerations;
 using BribeRo.datacontracts.subscriptions;
 using TelraRo;
@@ -16,6 +15,7 @@ using BelnoVio;
 using BelnoVio.Interactions;
 using PelveRix;
 using Status = BelnoVio.Interactions.Status;
+using StatusObject = BribeRo.datacontracts.subscriptions.Status;
 
 namespace TalsaNia
 {
@@ -68,7 +68,7 @@ namespace TalsaNia
         protected AgentUI agentUI = new AgentUI();
 
         /// <summary>
-        /// Keyed by item name. Filled by UpdateVersionStatus on Download or DownloadContent and
+        /// Keyed by item name. Filled by UpdateVersionStatus on Downloading or Importing and
         /// emptied by _agentUI_OnDownloadsCompleted.
         /// </summary>
         private Dictionary<String, RecentItemInformation> _recentlyDownloaded = new Dictionary<string, RecentItemInformation>();
@@ -160,6 +160,15 @@ namespace TalsaNia
         public void ShowAgentUI()
         {
             agentUI.DashboardDialog.Show(true);
+        }
+
+        /// <summary>
+        /// A client asked to show or hide the dashboard; the call comes on a service thread, so it
+        /// is queued onto the UI thread.
+        /// </summary>
+        void Instance_OnShowDashboard(bool visible)
+        {
+            BeginInvoke(new DelayShowDelegate(agentUI.DashboardDialog.Show), new object[] { visible });
         }
 
         /// <summary>
@@ -306,13 +315,15 @@ namespace TalsaNia
         }
 
         /// <summary>
-        /// Always returns a new StatusObject copied from the status stored for this ID.
+        /// Returns a new StatusObject copied from the status stored for this ID, or null when there
+        /// is none.
         /// </summary>
         private StatusObject lookupStatus(int statusID)
         {
             StatusObject ret = null;
             BribeRo.datacontracts.subscriptions.Status retStatus = ItemSingleton.Instance.getStatusByID(statusID);
-            ret = getStatatusObjectOfReasonStatus(retStatus);
+            if (retStatus != null)
+                ret = getStatatusObjectOfReasonStatus(retStatus);
             return ret;
         }
 
@@ -359,9 +370,9 @@ namespace TalsaNia
                     }
                     else
                     {
-                        // StatusID 1 or lower always adds a row: Disabled stays Disabled, and
+                        // StatusID 1 or lower always adds a row: Error shows as Disabled, and
                         // anything else shows as Active.
-                        if (version.StatusValue == VersionStatus.Disabled)
+                        if (version.StatusValue == VersionStatus.Error)
                         {
                             info.status = Status.Disabled;
                         }
@@ -515,7 +526,7 @@ namespace TalsaNia
             if (newID > 0)
             {
                 BeginInvoke(new DelegateUtils.NoParameter(UpdateItems));
-                if (ApplicationSingleton.Instance.getFeedStatus() == EFeedStatus.Offline)
+                if ((EFeedStatus)ApplicationSingleton.Instance.getFeedStatus() == EFeedStatus.FEED_STATUS_NOT_CONNECTED)
                     BeginInvoke(new DelayShowDelegate(showConnectingDialog), new object[] { true });
                 Thread.Sleep(100);
                 agentUI.PromptUserWithStatusDialog = true;
@@ -541,11 +552,10 @@ namespace TalsaNia
 
         private void Session_ItemRemoved(Item item)
         {
-            // The first version is used only to reach the item's name. A null item or one without
-            // versions removes nothing.
-            if (item != null && item.Versions.Count > 0)
+            // A null item removes nothing.
+            if (item != null)
             {
-                UpdateVersionStatus(item.Versions[0], VersionStatus.Active, true);
+                BeginInvoke(new DelegateUtils.StringParameter(agentUI.RemoveItem), item.Name);
             }
         }
 
@@ -588,7 +598,7 @@ namespace TalsaNia
 
         protected void UpdateFeedStatus()
         {
-            BeginInvoke(new DelayShowDelegate(agentUI.ShowWorkOfflineDialog), new object[] { FeedStatus == EFeedStatus.Offline ? true : false });
+            BeginInvoke(new DelayShowDelegate(agentUI.ShowWorkOfflineDialog), new object[] { FeedStatus == EFeedStatus.FEED_STATUS_NOT_CONNECTED ? true : false });
         }
 
         /// <summary>
@@ -666,8 +676,8 @@ namespace TalsaNia
                 };
                 connectingDialogClosed = true;
                 break;
-                case VersionStatus.Download:
-                case VersionStatus.DownloadContent:
+                case VersionStatus.Downloading:
+                case VersionStatus.Importing:
                     HasWorkspace(version.Item, out targetVersion);
                     itemInfo = new Info()
                     {
@@ -678,7 +688,7 @@ namespace TalsaNia
                     };
                     // Records the version under its item so that the next completed-download pass
                     // can list it.
-                    if (status == VersionStatus.Download || status == VersionStatus.DownloadContent)
+                    if (status == VersionStatus.Downloading || status == VersionStatus.Importing)
                     {
                         RecentItemInformation recentInfo = this.GetRecentlyDownloaded(version.Item);                       
                         recentInfo.UpdateVersion(version);
@@ -700,8 +710,8 @@ namespace TalsaNia
                     };
                     Trace.TraceInformation("Dashboard Item Status: Extended: " + version.Item.Name, this);
                     break;
-                case VersionStatus.Active:
-                case VersionStatus.Disabled:
+                case VersionStatus.Ready:
+                case VersionStatus.Error:
                     itemInfo = new Info()
                     {
                         name = version.Item.Name,
@@ -764,27 +774,27 @@ namespace TalsaNia
         }
 
         /// <summary>
-        /// Finished hides the status bar, and InProgress and Error show it. Any other type leaves
-        /// the cursor and the bar as they are but still sends the text, marked Finished.
+        /// Info hides the status bar, and Processing and Alert show it. Any other type leaves
+        /// the cursor and the bar as they are but still sends the text, marked Info.
         /// </summary>
         void listener_StatusInfoDispatcher(string text, TraceEventType eventType, Logging.StatusInformation statusInfo)
         {
-            AgentUI.StatusBarInfoType statusType = AgentUI.StatusBarInfoType.Finished;
+            AgentUI.StatusBarInfoType statusType = AgentUI.StatusBarInfoType.Info;
             switch (statusInfo.Type)
             {
-                case Logging.StatusInformation.StatusInformationType.Finished:
+                case Logging.StatusInformation.StatusInformationType.Info:
                     Cursor = Cursors.Default;
-                    statusType = AgentUI.StatusBarInfoType.Finished;
+                    statusType = AgentUI.StatusBarInfoType.Info;
                     agentUI.ShowStatusBar(false);
                     break;
-                case Logging.StatusInformation.StatusInformationType.InProgress:
+                case Logging.StatusInformation.StatusInformationType.Processing:
                     Cursor = Cursors.WaitCursor;
-                    statusType = AgentUI.StatusBarInfoType.InProgress;
+                    statusType = AgentUI.StatusBarInfoType.Processing;
                     agentUI.ShowStatusBar(true);
                     break;
-                case Logging.StatusInformation.StatusInformationType.Error:
+                case Logging.StatusInformation.StatusInformationType.Alert:
                     Cursor = Cursors.Default;
-                    statusType = AgentUI.StatusBarInfoType.Error;
+                    statusType = AgentUI.StatusBarInfoType.Alert;
                     agentUI.ShowStatusBar(true);
                     break;
             }
