@@ -20,7 +20,9 @@ namespace Tests
             thread = new Thread(() =>
             {
                 host = new Form();
-                host.Load += (s, e) => ready.Set();
+                // Mono ties the form to this thread only once it is shown; until then an Invoke
+                // from another thread runs on the caller's thread.
+                host.Shown += (s, e) => ready.Set();
                 Application.Run(host);
             });
             thread.SetApartmentState(ApartmentState.STA);
