@@ -7,6 +7,7 @@ using System.Reflection;
 using System.ServiceModel;
 using System.Threading;
 using BribeRo.commonutils;
+using BribeRo.commonutils.subscriptions;
 using BribeRo.datacontracts.subscriptions;
 using BribeRo.serviceinterfaces;
 using BribeRo.serviceinterfaces.packageinfo;
@@ -263,6 +264,26 @@ namespace Tests
             Item rangeKit = Assert.Single(ItemSingleton.Instance.getCurrentItems());
             Assert.Equal(3, Assert.Single(rangeKit.Versions).StatusID);
             Assert.True(ItemSingleton.newSubscriptions(1502));
+        }
+
+        [Fact]
+        public void AComponentValidatesOnlyWhileItsSubscriptionHasNotExpired()
+        {
+            network.SetSession(1504);
+            Subscription expired = StrategyNetwork.Subscription("Signal Pack", "Signal", "1", 801);
+            expired.Expiration = new DateTime(2020, 1, 1);
+            network.Subscriptions.List = new[] { expired, StrategyNetwork.Subscription("Signal Pack", "Signal", "2", 802) };
+            string item = Path.Combine(network.SessionDirectory(1504), "Signal Pack");
+            Directory.CreateDirectory(Path.Combine(item, "1"));
+            Directory.CreateDirectory(Path.Combine(item, "2"));
+            VersionUtils.SerializeComponents(Path.Combine(item, "1"), new List<Component> { new Component { name = "Old Cross", whType = Services.WH_SIGNAL } });
+            VersionUtils.SerializeComponents(Path.Combine(item, "2"), new List<Component> { new Component { name = "New Cross", whType = Services.WH_SIGNAL } });
+            ItemSingleton.Instance.processSubscriptionInformation();
+
+            Assert.Equal(802, ItemSingleton.Instance.getVersionOfComponent("New Cross", Services.WH_SIGNAL).StrategyID);
+            Assert.True(ItemSingleton.Instance.validateComponent("New Cross", Services.WH_SIGNAL));
+            Assert.False(ItemSingleton.Instance.validateComponent("Old Cross", Services.WH_SIGNAL));
+            Assert.False(ItemSingleton.Instance.validateComponent("No Cross", Services.WH_SIGNAL));
         }
 
         [Fact]

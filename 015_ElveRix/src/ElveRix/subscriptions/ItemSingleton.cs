@@ -502,7 +502,9 @@ namespace ElveRix.subscriptions
 
         public bool validateComponent(String Name, int Type)
         {
-            return getVersionOfComponent(Name, Type) != null;
+            // A component of a subscription that has expired does not validate.
+            Strategy version = getVersionOfComponent(Name, Type);
+            return version != null && version.Expiration > DateTime.Now;
         }
 
         /// <summary>
