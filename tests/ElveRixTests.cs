@@ -276,12 +276,16 @@ namespace Tests
             string item = Path.Combine(network.SessionDirectory(1504), "Signal Pack");
             Directory.CreateDirectory(Path.Combine(item, "1"));
             Directory.CreateDirectory(Path.Combine(item, "2"));
-            VersionUtils.SerializeComponents(Path.Combine(item, "1"), new List<Component> { new Component { name = "Old Cross", whType = Services.WH_SIGNAL } });
-            VersionUtils.SerializeComponents(Path.Combine(item, "2"), new List<Component> { new Component { name = "New Cross", whType = Services.WH_SIGNAL } });
+            Component cross = new Component { name = "Cross", whType = Services.WH_SIGNAL };
+            VersionUtils.SerializeComponents(Path.Combine(item, "1"), new List<Component> { cross, new Component { name = "Old Cross", whType = Services.WH_SIGNAL } });
+            VersionUtils.SerializeComponents(Path.Combine(item, "2"), new List<Component> { cross, new Component { name = "New Cross", whType = Services.WH_SIGNAL } });
             ItemSingleton.Instance.processSubscriptionInformation();
 
             Assert.Equal(802, ItemSingleton.Instance.getVersionOfComponent("New Cross", Services.WH_SIGNAL).StrategyID);
             Assert.True(ItemSingleton.Instance.validateComponent("New Cross", Services.WH_SIGNAL));
+            // The expired version that also holds it comes first and does not decide.
+            Assert.Equal(801, ItemSingleton.Instance.getVersionOfComponent("Cross", Services.WH_SIGNAL).StrategyID);
+            Assert.True(ItemSingleton.Instance.validateComponent("Cross", Services.WH_SIGNAL));
             Assert.False(ItemSingleton.Instance.validateComponent("Old Cross", Services.WH_SIGNAL));
             Assert.False(ItemSingleton.Instance.validateComponent("No Cross", Services.WH_SIGNAL));
         }

@@ -502,9 +502,8 @@ namespace ElveRix.subscriptions
 
         public bool validateComponent(String Name, int Type)
         {
-            // A component of a subscription that has expired does not validate.
-            Strategy version = getVersionOfComponent(Name, Type);
-            return version != null && version.Expiration > DateTime.Now;
+            // A component validates while one of the subscriptions holding it has not expired.
+            return versionsOfComponent(Name, Type).Any(version => version.Expiration > DateTime.Now);
         }
 
         /// <summary>
@@ -512,9 +511,14 @@ namespace ElveRix.subscriptions
         /// </summary>
         public Strategy getVersionOfComponent(String Name, int Type)
         {
+            return versionsOfComponent(Name, Type).FirstOrDefault();
+        }
+
+        private IEnumerable<Strategy> versionsOfComponent(String Name, int Type)
+        {
             string signature = CommonUtils.getComponentSignature(new Component() { name = Name, whType = Type });
             return getCurrentItems().SelectMany(item => item.Versions)
-                .FirstOrDefault(version => version.Components.Any(component => CommonUtils.getComponentSignature(component) == signature));
+                .Where(version => version.Components.Any(component => CommonUtils.getComponentSignature(component) == signature));
         }
         #endregion
 
