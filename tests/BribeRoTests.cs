@@ -38,13 +38,7 @@ namespace Tests
         [Fact]
         public void TheSessionItemAndVersionFoldersLieUnderTheInstallFolder()
         {
-            // The platform's active configuration (tsconfig.ini) and its install folder (registry)
-            // point at this test's folder.
-            File.WriteAllText(Path.Combine(dir, "tsconfig.ini"), "[Settings]\nCurrentConfiguration = 10.00.01\n");
-            GeneralUtils.SetCommonFilesPath(dir);
-            string key = GeneralUtils.GetRegistryRootKey() + GeneralUtils.GetActiveConfiguration();
-            using (RegistryKey version = Registry.LocalMachine.CreateSubKey(key))
-                version.SetValue("RootDirectory", dir + "\\");
+            string key = StrategyNetwork.InstallFolder(dir, "10.00.01");
             try
             {
                 string session = Path.Combine(dir, "TSSN", "Session", "42");

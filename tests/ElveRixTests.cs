@@ -115,11 +115,7 @@ namespace Tests
         public StrategyNetwork()
         {
             Directory.CreateDirectory(Dir);
-            File.WriteAllText(Path.Combine(Dir, "tsconfig.ini"), "[Settings]\nCurrentConfiguration = 10.00.15\n");
-            GeneralUtils.SetCommonFilesPath(Dir);
-            key = GeneralUtils.GetRegistryRootKey() + GeneralUtils.GetActiveConfiguration();
-            using (RegistryKey version = Registry.LocalMachine.CreateSubKey(key))
-                version.SetValue("RootDirectory", Dir + "\\");
+            key = InstallFolder(Dir, "10.00.15");
 
             // The EasyLanguage version that the platform's native orshr20.dll would report.
             typeof(ApplicationSingleton).GetField("m_ELVersion", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ApplicationSingleton.Instance, 10);
@@ -127,6 +123,20 @@ namespace Tests
             host(Subscriptions, typeof(IStrategyNetworkSubscriptionService), "http://127.0.0.1:18731/subscriptions");
             host(Packages, typeof(IStrategyNetworkPackageService), "http://127.0.0.1:18751/packages");
             host(new ReasonStatusService(), typeof(IStrategyNetworkReasonStatusService), "http://127.0.0.1:18752/reasonstatuses");
+        }
+
+        /// <summary>
+        /// Points the platform's active configuration (tsconfig.ini) and its install folder (the
+        /// registry key that this returns) at dir.
+        /// </summary>
+        public static string InstallFolder(string dir, string configuration)
+        {
+            File.WriteAllText(Path.Combine(dir, "tsconfig.ini"), "[Settings]\nCurrentConfiguration = " + configuration + "\n");
+            GeneralUtils.SetCommonFilesPath(dir);
+            string key = GeneralUtils.GetRegistryRootKey() + GeneralUtils.GetActiveConfiguration();
+            using (RegistryKey version = Registry.LocalMachine.CreateSubKey(key))
+                version.SetValue("RootDirectory", dir + "\\");
+            return key;
         }
 
         private void host(object service, Type contract, string address)
