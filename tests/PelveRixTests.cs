@@ -87,6 +87,16 @@ namespace Tests
                 Thread.Sleep(25);
             Assert.Equal(5, persistence.Loads);
             Assert.Equal(2, persistence.Saves);
+
+            // A file that does not deserialize asks for a retry and is left free to be saved.
+            string path = Path.Combine(dir, "corrupt.xml");
+            File.WriteAllText(path, "<PersistedSample><Name>");
+            FilePersistence<PersistedSample> file = new FilePersistence<PersistedSample>(path);
+            PersistedSample loaded;
+            Assert.Equal(PersistAndSync<PersistedSample>.PersistResult.Retry, file.Load(out loaded));
+            Assert.Equal(PersistAndSync<PersistedSample>.PersistResult.Succeded, file.Save(new PersistedSample { Name = "saved" }));
+            Assert.Equal(PersistAndSync<PersistedSample>.PersistResult.Succeded, file.Load(out loaded));
+            Assert.Equal("saved", loaded.Name);
         }
 
         [Fact]

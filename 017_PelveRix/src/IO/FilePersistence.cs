@@ -77,11 +77,12 @@ namespace PelveRix.IO
             {
                 if (File.Exists(Path))
                 {
+                    XmlTextReader xmlReader = null;
                     try
                     {
                         // if there is something in the file, unserilaize using XML.
                         XmlSerializer deserializer = new XmlSerializer(typeof(T));
-                        XmlTextReader xmlReader = new XmlTextReader(Path);
+                        xmlReader = new XmlTextReader(Path);
                         xmlReader.XmlResolver = null;
 
                         T myObject = (T)deserializer.Deserialize(xmlReader);
@@ -93,6 +94,8 @@ namespace PelveRix.IO
                     }
                     catch (System.Exception ex)
                     {
+                        if (xmlReader != null)
+                            xmlReader.Close();
                         Log4NetHelper.LogInstance.Error(ex.Message, ex);
                         returnValue = PersistAndSync<T>.PersistResult.Retry;
                     }
