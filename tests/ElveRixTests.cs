@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.Threading;
 using BribeRo.commonutils;
@@ -21,6 +22,7 @@ using PelveRix;
 using StrategyNetworkProxy.proxies.packageservice;
 using StrategyNetworkProxy.proxies.reasonstatusservice;
 using StrategyNetworkProxy.proxies.subscriptionservice;
+using StrategyNetwork;
 using Xunit;
 
 // The agent's singletons, the platform's install folder (GeneralUtils, registry) and the
@@ -31,98 +33,71 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The Strategy Network as the agent reaches it: its subscription, package and reason status
-    /// services on this machine (the endpoints of tests/app.config), and the platform's install
-    /// folder.
+    /// The Strategy Network as the agent reaches it: the stand-in's subscription, package and
+    /// reason status services on this machine (the endpoints of tests/app.config) over a data
+    /// folder, and the platform's install folder.
     /// </summary>
     public class StrategyNetwork : IDisposable
     {
-        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
-        public class SubscriptionService : IStrategyNetworkSubscriptionService
+        /// <summary>The stand-in's package service, counting the calls for each download.</summary>
+        public class PackageService : global::StrategyNetwork.PackageService, IStrategyNetworkPackageService
         {
-            private Subscription[] list = new Subscription[0];
-            private Guid changeControlSessionId = Guid.NewGuid();
-            public int ListCalls;
-
-            /// <summary>A new list comes with a new change-control session ID.</summary>
-            public Subscription[] List
-            {
-                set { list = value; changeControlSessionId = Guid.NewGuid(); }
-            }
-
-            public SubscriptionListWithChangeControlSessionId getSubscriptionListWithChangeControlSessionId(UserID user)
-            {
-                ListCalls++;
-                return new SubscriptionListWithChangeControlSessionId { ChangeControlSessionId = changeControlSessionId, SubscriptionList = list };
-            }
-
-            public bool AreChanges(Guid id) { return id != changeControlSessionId; }
-            public Subscription[] getSubscriptionList(UserID user) { throw new NotSupportedException(); }
-            public Subscription[] getSubscriptionChangesList(Guid id) { throw new NotSupportedException(); }
-        }
-
-        /// <summary>Package info while Info is set; packages are never ready to be read.</summary>
-        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
-        public class PackageService : IStrategyNetworkPackageService
-        {
-            public byte[] Info;
             public ConcurrentDictionary<Guid, int> Downloads = new ConcurrentDictionary<Guid, int>();
             public ConcurrentDictionary<Guid, int> GetPackageCalls = new ConcurrentDictionary<Guid, int>();
 
-            public PackageItem getPackageInfo2(string ELVersion)
+            public PackageService(string dataFolder) : base(dataFolder) { }
+
+            DownloadKey IStrategyNetworkPackageService.startDownloadingPackage(PackageRequest request)
             {
-                if (Info == null)
-                    throw new FaultException("The package service is not available");
-                return new PackageItem { Content = Info };
+                DownloadKey key = startDownloadingPackage(request);
+                Downloads[key.UUID] = request.StrategyID;
+                return key;
             }
 
-            public DownloadKey startDownloadingPackage(PackageRequest request)
-            {
-                Guid key = Guid.NewGuid();
-                Downloads[key] = request.StrategyID;
-                return new DownloadKey { UUID = key };
-            }
-
-            public PackageItem getPackage(Guid downloadingID)
+            PackageItem IStrategyNetworkPackageService.getPackage(Guid downloadingID)
             {
                 GetPackageCalls.AddOrUpdate(downloadingID, 1, (key, calls) => calls + 1);
-                return null;
-            }
-
-            public PackageItem getFullPackage(PackageRequest request) { throw new NotSupportedException(); }
-            public PackageItem getPackageInfo(string ELVersion) { throw new NotSupportedException(); }
-        }
-
-        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
-        public class ReasonStatusService : IStrategyNetworkReasonStatusService
-        {
-            public ReasonStatus[] getAllReasonStatuses()
-            {
-                return new[]
-                {
-                    new ReasonStatus { Type = 1, Label = "Normal", Time = 0 },
-                    new ReasonStatus { Type = 3, Label = "Expired", Content = "This subscription has expired.", Time = 5 }
-                };
+                return getPackage(downloadingID);
             }
         }
 
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "ElveRixTests-" + Guid.NewGuid());
-        public readonly SubscriptionService Subscriptions = new SubscriptionService();
-        public readonly PackageService Packages = new PackageService();
+        /// <summary>The stand-in's data folder.</summary>
+        public readonly string Data;
+        public readonly PackageService Packages;
         private readonly List<ServiceHost> hosts = new List<ServiceHost>();
         private readonly string key;
 
         public StrategyNetwork()
         {
-            Directory.CreateDirectory(Dir);
+            Data = Directory.CreateDirectory(Path.Combine(Dir, "StrategyNetwork")).FullName;
             key = InstallFolder(Dir, "10.00.15");
 
             // The EasyLanguage version that the platform's native orshr20.dll would report.
             typeof(ApplicationSingleton).GetField("m_ELVersion", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ApplicationSingleton.Instance, 10);
 
-            host(Subscriptions, typeof(IStrategyNetworkSubscriptionService), "http://127.0.0.1:18731/subscriptions");
+            Put("ReasonStatuses.xml", new[]
+            {
+                new ReasonStatus { Type = 1, Label = "Normal", Time = 0 },
+                new ReasonStatus { Type = 3, Label = "Expired", Content = "This subscription has expired.", Time = 5 }
+            });
+            Packages = new PackageService(Data);
+            host(new SubscriptionService(Data), typeof(IStrategyNetworkSubscriptionService), "http://127.0.0.1:18731/subscriptions");
             host(Packages, typeof(IStrategyNetworkPackageService), "http://127.0.0.1:18751/packages");
-            host(new ReasonStatusService(), typeof(IStrategyNetworkReasonStatusService), "http://127.0.0.1:18752/reasonstatuses");
+            host(new ReasonStatusService(Data), typeof(IStrategyNetworkReasonStatusService), "http://127.0.0.1:18752/reasonstatuses");
+        }
+
+        /// <summary>The subscription list that the service hands out from now on.</summary>
+        public Subscription[] Subscriptions
+        {
+            set { Put("Subscriptions.xml", value); }
+        }
+
+        /// <summary>Writes a file of the data folder in the data contracts' form.</summary>
+        public void Put<T>(string file, T content)
+        {
+            using (FileStream stream = File.Create(Path.Combine(Data, file)))
+                new DataContractSerializer(typeof(T)).WriteObject(stream, content);
         }
 
         /// <summary>
@@ -188,7 +163,7 @@ namespace Tests
         [Fact]
         public void ASubscriptionCheckTurnsTheSubscriptionsIntoItemsAndVersions()
         {
-            network.Subscriptions.List = new[]
+            network.Subscriptions = new[]
             {
                 StrategyNetwork.Subscription("Trend Suite", "Trend Entry", "1", 501),
                 StrategyNetwork.Subscription("Trend Suite", "Trend Entry", "2", 502),
@@ -233,7 +208,7 @@ namespace Tests
         public void ALaterCheckFollowsTheChangesOfTheSubscriptionList()
         {
             network.SetSession(1502);
-            network.Subscriptions.List = new[]
+            network.Subscriptions = new[]
             {
                 StrategyNetwork.Subscription("Range Kit", "Range", "1", 601),
                 StrategyNetwork.Subscription("Range Kit", "Range", "2", 602),
@@ -242,13 +217,14 @@ namespace Tests
             ItemSingleton.Instance.processSubscriptionInformation();
             ItemSingleton.resetNewSubscriptions(1502);
 
-            // No changes: the list is not fetched again.
-            int listCalls = network.Subscriptions.ListCalls;
+            // No changes: the list is not fetched (and stored) again.
+            string stored = Path.Combine(network.SessionDirectory(1502), "Subscriptions.trk");
+            DateTime storedAt = File.GetLastWriteTimeUtc(stored);
             ItemSingleton.Instance.processSubscriptionInformation();
-            Assert.Equal(listCalls, network.Subscriptions.ListCalls);
+            Assert.Equal(storedAt, File.GetLastWriteTimeUtc(stored));
             Assert.False(ItemSingleton.newSubscriptions(1502));
 
-            network.Subscriptions.List = new[] { StrategyNetwork.Subscription("Range Kit", "Range", "2", 602, 3) };
+            network.Subscriptions = new[] { StrategyNetwork.Subscription("Range Kit", "Range", "2", 602, 3) };
             List<string> events = new List<string>();
             ItemSingleton.delItemChanged onUpdated = item => events.Add("updated " + item.Name);
             ItemSingleton.delItemChanged onRemoved = item => events.Add("removed " + item.Name);
@@ -282,7 +258,7 @@ namespace Tests
             network.SetSession(1504);
             Subscription expired = StrategyNetwork.Subscription("Signal Pack", "Signal", "1", 801);
             expired.Expiration = new DateTime(2020, 1, 1);
-            network.Subscriptions.List = new[] { expired, StrategyNetwork.Subscription("Signal Pack", "Signal", "2", 802) };
+            network.Subscriptions = new[] { expired, StrategyNetwork.Subscription("Signal Pack", "Signal", "2", 802) };
             string item = Path.Combine(network.SessionDirectory(1504), "Signal Pack");
             Directory.CreateDirectory(Path.Combine(item, "1"));
             Directory.CreateDirectory(Path.Combine(item, "2"));
@@ -301,8 +277,10 @@ namespace Tests
         }
 
         [Fact]
-        public void APackageThatNeverBecomesReadyEndsTheDownloadInError()
+        public void APackageIsDownloadedFromTheServiceAndOneThatNeverBecomesReadyEndsInError()
         {
+            byte[] package = { 0x4D, 0x53, 0x43, 0x46, 1, 2, 3 };
+            File.WriteAllBytes(Path.Combine(network.Data, "702.cab"), package);
             ConcurrentQueue<VersionStatus> statuses = new ConcurrentQueue<VersionStatus>();
             ManualResetEvent failed = new ManualResetEvent(false);
             ItemSingleton.delVersionStatusChanged onStatus = (version, status) =>
@@ -315,7 +293,11 @@ namespace Tests
             try
             {
                 network.SetSession(1503);
-                network.Subscriptions.List = new[] { StrategyNetwork.Subscription("Breakout Kit", "Breakout", "1", 701) };
+                network.Subscriptions = new[]
+                {
+                    StrategyNetwork.Subscription("Breakout Kit", "Breakout", "1", 701),
+                    StrategyNetwork.Subscription("Breakout Kit", "Breakout", "2", 702)
+                };
                 ItemSingleton.Instance.processSubscriptionInformation();
                 Assert.True(failed.WaitOne(30000));
             }
@@ -326,7 +308,14 @@ namespace Tests
 
             Assert.Equal(new[] { VersionStatus.Pending, VersionStatus.Downloading, VersionStatus.Error }, statuses.ToArray());
             Guid download = network.Packages.Downloads.Single(pair => pair.Value == 701).Key;
-            Assert.Equal(5, network.Packages.GetPackageCalls[download]);
+            // Five tries, each of which the package client repeats once after the not-ready fault.
+            Assert.Equal(2 * 5, network.Packages.GetPackageCalls[download]);
+
+            List<Strategy> versions = ItemSingleton.Instance.getCurrentItems()[0].Versions;
+            Assert.True(SpinWait.SpinUntil(() => versions.All(version => version.StatusValue != VersionStatus.Pending && version.StatusValue != VersionStatus.Downloading), 30000));
+            // The package that the service has is in its version folder (unpacking and importing
+            // it need the platform).
+            Assert.Equal(package, File.ReadAllBytes(Path.Combine(versions[1].Directory, "response.cab")));
         }
 
         [CallbackBehavior(ConcurrencyMode = ConcurrencyMode.Multiple, UseSynchronizationContext = false)]
@@ -374,7 +363,8 @@ namespace Tests
         public void APackageInfoRequestTheServiceCannotAnswerIsAnsweredFromTheStoredCopy()
         {
             byte[] info = { 7, 1, 5, 9 };
-            network.Packages.Info = info;
+            string infoFile = Path.Combine(network.Data, "PackageInfo.dat");
+            File.WriteAllBytes(infoFile, info);
             Directory.CreateDirectory(network.SessionDirectory(1505));
             network.SetSession(1505);
 
@@ -385,7 +375,7 @@ namespace Tests
             Assert.DoesNotContain("PackageInfoContainer", stored);
 
             // The service fails, and the session is entered again, so the info is fetched again.
-            network.Packages.Info = null;
+            File.Delete(infoFile);
             network.SetSession(1506);
             network.SetSession(1505);
             BlockingCollection<byte[]> received = new BlockingCollection<byte[]>();
