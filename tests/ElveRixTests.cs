@@ -296,7 +296,8 @@ namespace Tests
                 network.Subscriptions = new[]
                 {
                     StrategyNetwork.Subscription("Breakout Kit", "Breakout", "1", 701),
-                    StrategyNetwork.Subscription("Breakout Kit", "Breakout", "2", 702)
+                    StrategyNetwork.Subscription("Breakout Kit", "Breakout", "2", 702),
+                    StrategyNetwork.Subscription("Breakout Kit", "Breakout", "3", 703, 3)
                 };
                 ItemSingleton.Instance.processSubscriptionInformation();
                 Assert.True(failed.WaitOne(30000));
@@ -316,6 +317,8 @@ namespace Tests
             // The package that the service has is in its version folder (unpacking and importing
             // it need the platform).
             Assert.Equal(package, File.ReadAllBytes(Path.Combine(versions[1].Directory, "response.cab")));
+            // The version with the expired reason status is reported Extended, not Ready.
+            Assert.Equal(VersionStatus.Extended, versions[2].StatusValue);
         }
 
         [CallbackBehavior(ConcurrencyMode = ConcurrencyMode.Multiple, UseSynchronizationContext = false)]

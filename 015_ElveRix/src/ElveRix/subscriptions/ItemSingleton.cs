@@ -370,10 +370,12 @@ namespace ElveRix.subscriptions
 
         /// <summary>
         /// Sets the status of a version (and of its item) and tells the local handlers and the
-        /// clients.
+        /// clients. A ready version whose reason status is beyond Normal is reported as Extended.
         /// </summary>
         public void UpdateStatus(Strategy version, VersionStatus status)
         {
+            if (status == VersionStatus.Ready && version.StatusID > (int)VersionStatusExtendedDefaults.Normal)
+                status = VersionStatus.Extended;
             version.StatusValue = status;
             if (version.Item != null)
             {
