@@ -23,7 +23,7 @@ namespace Tests
     {
         private const string Account = "TRADER1";
 
-        private static CustomTradeBarViewModel ShownBar(string symbol)
+        private static CustomTradeBarViewModel LoadedBar()
         {
             if (!Broker.Accounts.Contains(Account))
             {
@@ -35,7 +35,12 @@ namespace Tests
             var frame = new DispatcherFrame();
             Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => frame.Continue = false));
             Dispatcher.PushFrame(frame);
+            return bar;
+        }
 
+        private static CustomTradeBarViewModel ShownBar(string symbol)
+        {
+            var bar = LoadedBar();
             bar.Symbol = symbol;
             bar.CurrentAccountId = Account;
             bar.Quantity = 100;
@@ -71,6 +76,31 @@ namespace Tests
             Assert.Equal(100, (int)bar.Order.Quantity);
             Assert.Equal(10.12, bar.Order.EffectiveLimitPrice, 6);
             Assert.Equal(Account, (string)bar.Order.BrokerID);
+        }
+
+        [Fact]
+        public void AForexBarPricesFromTheHostsQuoteOnTheDefaultAccountAndSellsAsASale()
+        {
+            Broker.Quotes["GBPUSD"] = new Quote { Category = (int)AssetType.Forex, Bid = 1.2641, Ask = 1.2643, Last = 1.2642 };
+            var bar = LoadedBar();
+            bar.Symbol = "GBPUSD";
+            Assert.Equal(Account, bar.CurrentAccountId);
+            Assert.Equal(1.2643.ToString(), bar.Order.MarketData.Ask.StringValue);
+
+            bar.Quantity = 20;
+            bar.SendOrder.Execute(Button(OrderAction.Buy, OrderType.Limit, AutoPrice.Ask, 0));
+            Assert.Equal(1.2643, bar.Order.EffectiveLimitPrice, 6);
+            Assert.Equal(Account, (string)bar.Order.BrokerID);
+            Assert.True(bar.CancelOrder.CanExecute(null));
+
+            // Long after a buy at market, the bar's sell side is a sale.
+            bar.SendOrder.Execute(Button(OrderAction.Buy, OrderType.Market, AutoPrice.Off, 0));
+            bar.Quantity = 5;
+            bar.SendOrder.Execute(Button(OrderAction.Sell, OrderType.Market, AutoPrice.Off, 0));
+            Assert.Equal(OrderAction.Sell, (OrderAction)bar.Order.OrderAction);
+            Assert.Equal(15, bar.Order.PositionInfo.Quantity.Value);
+            bar.ClosePosition.Execute(null);
+            Assert.Equal(0, bar.Order.PositionInfo.Quantity.Value);
         }
 
         [Fact]

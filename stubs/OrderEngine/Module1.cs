@@ -1,8 +1,9 @@
 // Stand-in for the platform's native order engine: the mixed-mode model and the Module1 calls
-// that 008's OrderDataModel makes on it. It keeps the bound order, fills the lists, accepts a
-// valid order (a market order fills at once, any other stays working) and says why it refuses
-// one; close and cancel follow its positions and working orders. There is no broker here, so
-// the timer's quote, fill and buying-power calls find nothing to fetch.
+// that 008's OrderDataModel makes on it. It keeps the bound order (with the first account as its
+// default), fills the lists, gives the order the host's quote for its symbol and its buy and sell
+// sides from the position, accepts a valid order (a market order fills at once, any other stays
+// working) and says why it refuses one; close and cancel follow its positions and working orders.
+// There is no broker here, so the timer's fill and buying-power calls find nothing to fetch.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -63,6 +64,10 @@ public static unsafe class Module1
 
     public static void BindOrder(MixModeModel* model, Order order)
     {
+        if (OrderEngine.Broker.Accounts.Count > 0)
+        {
+            order.BrokerID.Value = OrderEngine.Broker.Accounts[0];
+        }
         Of(model).Order = order;
         Of(model).Update();
     }
@@ -78,6 +83,7 @@ public static unsafe class Module1
         if (propertyName == "Symbol")
         {
             Of(model).Update();
+            Of(model).Quote();
         }
     }
 
@@ -199,6 +205,7 @@ public static unsafe class Module1
 
     public static void MixModeModelQuoteInternalWrapper(MixModeModel* model)
     {
+        Of(model).Quote();
     }
 
     // ATL's COM pointer and _bstr_t helpers; there is no COM here, so a pointer slot is copied or
@@ -248,12 +255,24 @@ namespace OrderEngine
 {
     /// <summary>
     /// What the platform knows of the trader, filled by the host: the accounts that the engine
-    /// offers and the trading preferences.
+    /// offers, the trading preferences and the quotes by symbol.
     /// </summary>
     public static class Broker
     {
         public static readonly List<string> Accounts = new List<string>();
         public static readonly Preferences Preferences = new Preferences();
+        public static readonly Dictionary<string, Quote> Quotes = new Dictionary<string, Quote>();
+    }
+
+    /// <summary>
+    /// A symbol's quote: its asset class (008's AssetType) and prices.
+    /// </summary>
+    public sealed class Quote
+    {
+        public int Category;
+        public double Bid;
+        public double Ask;
+        public double Last;
     }
 
     /// <summary>
@@ -304,6 +323,35 @@ namespace OrderEngine
                 CloseStatus.Enable = Count(Positions) != 0;
             }
             Order.PositionInfo.Quantity.Value = Count(Positions);
+            // A long position is sold, a short one covered; flat, the sides are buy and short.
+            if (Order.Symbol.HasValue)
+            {
+                Order.BuyState.Value = Count(Positions) < 0 ? OrderAction.Cover : OrderAction.Buy;
+                Order.SellState.Value = Count(Positions) > 0 ? OrderAction.Sell : OrderAction.Short;
+            }
+        }
+
+        /// <summary>
+        /// The host's quote for the order's symbol goes into its market data.
+        /// </summary>
+        internal void Quote()
+        {
+            Quote quote;
+            if (Order == null || !Broker.Quotes.TryGetValue(Symbol, out quote))
+            {
+                return;
+            }
+            MarketData data = Order.MarketData;
+            data.Category.Value = quote.Category;
+            Price(data.Bid, quote.Bid);
+            Price(data.Ask, quote.Ask);
+            Price(data.Last, quote.Last);
+        }
+
+        private static void Price(SimpleValuePropertyEx<double> price, double value)
+        {
+            price.Value = value;
+            price.StringValue = value.ToString();
         }
     }
 }
