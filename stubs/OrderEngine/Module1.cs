@@ -314,20 +314,21 @@ namespace OrderEngine
             {
                 return;
             }
+            int position = Count(Positions);
             if (CancelStatus != null)
             {
                 CancelStatus.Enable = Count(Working) > 0;
             }
             if (CloseStatus != null)
             {
-                CloseStatus.Enable = Count(Positions) != 0;
+                CloseStatus.Enable = position != 0;
             }
-            Order.PositionInfo.Quantity.Value = Count(Positions);
+            Order.PositionInfo.Quantity.Value = position;
             // A long position is sold, a short one covered; flat, the sides are buy and short.
             if (Order.Symbol.HasValue)
             {
-                Order.BuyState.Value = Count(Positions) < 0 ? OrderAction.Cover : OrderAction.Buy;
-                Order.SellState.Value = Count(Positions) > 0 ? OrderAction.Sell : OrderAction.Short;
+                Order.BuyState.Value = position < 0 ? OrderAction.Cover : OrderAction.Buy;
+                Order.SellState.Value = position > 0 ? OrderAction.Sell : OrderAction.Short;
             }
         }
 
