@@ -1,4 +1,6 @@
 using System;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -186,6 +188,22 @@ namespace Tests
 
             Assert.True(ui.WaitFor(() => panel.Controls.Contains(label)));
             Assert.True(ui.Read(() => label.IsHandleCreated));
+        }
+
+        unsafe delegate int ColorChannel(elsystem.drawing.Color* color);
+
+        [Fact]
+        public unsafe void AColorObjectGivesTheChannelsOfItsArgbValue()
+        {
+            IntPtr color = Marshal.AllocHGlobal(32);
+            Marshal.WriteInt32(color, 28, unchecked((int)0xFF010203));
+            Type module = typeof(AsyncControl).Assembly.GetType("Module1");
+            Func<string, int> channel = name => ((ColorChannel)Delegate.CreateDelegate(typeof(ColorChannel),
+                module.GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static)))((elsystem.drawing.Color*)color);
+
+            Assert.Equal(new[] { 255, 1, 2, 3 },
+                new[] { channel("GetColorAlpha"), channel("GetColorRed"), channel("GetColorGreen"), channel("GetColorBlue") });
+            Marshal.FreeHGlobal(color);
         }
     }
 }

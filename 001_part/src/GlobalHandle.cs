@@ -42,7 +42,7 @@ class GlobalHandle
                 handle = GCHandle.ToIntPtr(gcHandle).ToPointer();
             }
         }
-        System.Diagnostics.Debug.Assert(null != handle);
+        System.Diagnostics.Debug.Assert(null == obj || null != handle);
         return handle;
     }
 

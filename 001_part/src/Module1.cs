@@ -1240,8 +1240,8 @@ internal unsafe partial class Module1
     }
 
     /// <summary>
-    /// A color object keeps its ARGB value little-endian at offset 28: red is byte 28, green byte
-    /// 29, blue byte 30 and alpha byte 31. Example: a value of 0xFF010203 reads back as alpha 255
+    /// A color object keeps its ARGB value little-endian at offset 28: blue is byte 28, green byte
+    /// 29, red byte 30 and alpha byte 31. Example: a value of 0xFF010203 reads back as alpha 255
     /// here.
     /// </summary>
     internal static int GetColorAlpha(ElColor* color)
@@ -1251,8 +1251,8 @@ internal unsafe partial class Module1
 
     internal static int GetColorBlue(ElColor* color)
     {
-        // The 16-bit read at offset 30 masked with 255 yields byte 30 alone, which is blue.
-        return *(short*)((byte*)color + 30) & 255;
+        // The 16-bit read at offset 28 masked with 255 yields byte 28 alone, which is blue.
+        return *(short*)((byte*)color + 28) & 255;
     }
 
     internal static int GetColorGreen(ElColor* color)
@@ -1264,8 +1264,9 @@ internal unsafe partial class Module1
 
     internal static int GetColorRed(ElColor* color)
     {
-        // Masking the low byte of the int at offset 28 yields byte 28, which is red.
-        return *(int*)((byte*)color + 28) & 255;
+        // Shifting the int at offset 28 right by 16 and masking with 255 yields byte 30, which is
+        // red.
+        return *(int*)((byte*)color + 28) >> 16 & 255;
     }
 
     internal static void AddRefColor(ElColor* color)
