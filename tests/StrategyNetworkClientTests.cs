@@ -1,5 +1,7 @@
 using System;
+using System.Reflection;
 using System.ServiceModel;
+using System.Threading;
 using com.quadaro.strategynetwork.proxies.subscriptionservice;
 using StrategyNetworkProxy.proxies.subscriptionservice;
 using Xunit;
@@ -44,6 +46,24 @@ namespace Tests
             finally
             {
                 host.Close();
+            }
+        }
+
+        [Fact]
+        public void AnInstanceIsGivenWhileAFailedCallOnAnotherThreadResetsIt()
+        {
+            MethodInfo reset = typeof(SubscriptionServiceClient).GetMethod("resetInstance", BindingFlags.NonPublic | BindingFlags.Instance);
+            SubscriptionServiceClient client = SubscriptionServiceClient.getInstance(43);
+            Thread resetting = new Thread(() => { for (int i = 0; i < 100000; i++) reset.Invoke(client, new object[] { 43 }); });
+            resetting.Start();
+            try
+            {
+                while (resetting.IsAlive)
+                    Assert.NotNull(SubscriptionServiceClient.getInstance(43));
+            }
+            finally
+            {
+                resetting.Join();
             }
         }
     }

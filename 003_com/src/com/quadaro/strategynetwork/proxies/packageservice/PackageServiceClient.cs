@@ -28,9 +28,11 @@ namespace com.quadaro.strategynetwork.proxies.packageservice
 
         public static PackageServiceClient getInstance(int fdcnid)
         {
-            if (!instances.ContainsKey(fdcnid))
-                lock (lockkey) if (!instances.ContainsKey(fdcnid)) instances.Add(fdcnid, new PackageServiceClient(fdcnid));
-            return instances[fdcnid] as PackageServiceClient;
+            lock (lockkey)
+            {
+                if (!instances.ContainsKey(fdcnid)) instances.Add(fdcnid, new PackageServiceClient(fdcnid));
+                return instances[fdcnid] as PackageServiceClient;
+            }
         }
 
         protected override void resetInstance(int fdcnid)

@@ -28,11 +28,13 @@ namespace com.quadaro.strategynetwork.proxies.subscriptionservice
 
         public static SubscriptionServiceClient getInstance(int fdcnid)
         {
-            // The first check runs outside the lock, and the second check inside it keeps two
-            // threads from adding the same id.
-            if (!instances.ContainsKey(fdcnid))
-                lock (lockkey) if (!instances.ContainsKey(fdcnid)) instances.Add(fdcnid, new SubscriptionServiceClient(fdcnid));
-            return instances[fdcnid] as SubscriptionServiceClient;
+            // The check and the read both run inside the lock that resetInstance takes, so a reset
+            // on another thread cannot drop the id between them.
+            lock (lockkey)
+            {
+                if (!instances.ContainsKey(fdcnid)) instances.Add(fdcnid, new SubscriptionServiceClient(fdcnid));
+                return instances[fdcnid] as SubscriptionServiceClient;
+            }
         }
 
         /// <summary>
