@@ -48,20 +48,28 @@ namespace Tests
                 StatusInformation status = new StatusInformation(StatusInformation.StatusInformationType.Alert, "Connection Problem");
                 Trace.TraceError("Agent test: download failed", "Trend Suite", new InvalidOperationException("no package"), status);
                 Trace.TraceInformation("Agent test: subscriptions received");
+                // A null argument, and a trace source's message with no argument array (as its
+                // TraceInformation passes it on .NET).
+                Trace.TraceWarning("Agent test: no version", null, "Trend Suite");
+                TraceSource source = new TraceSource("Agent", SourceLevels.All);
+                source.Listeners.Add(listener);
+                source.TraceEvent(TraceEventType.Information, 0, "Agent test: from a source", null);
             }
             finally
             {
                 Trace.Listeners.Remove(listener);
             }
             ListView list = ui.Read(() => (ListView)logForm.Controls[0]);
-            Assert.True(ui.WaitFor(() => list.Items.Count == 2));
+            Assert.True(ui.WaitFor(() => list.Items.Count == 4));
             string[][] rows = ui.Read(() => list.Items.Cast<ListViewItem>().Select(row => new[] { row.Text, row.SubItems[1].Text }).ToArray());
-            Assert.Equal(new[] { uiThread, uiThread }, logThreads);
+            Assert.Equal(new[] { uiThread, uiThread, uiThread, uiThread }, logThreads);
             Assert.Equal("Error", rows[0][0]);
             // The arguments follow the text, the status among them adds none.
             Assert.EndsWith(" Agent test: download failed\r\n >>> Trend Suite\r\n >>> System.InvalidOperationException: no package", rows[0][1]);
             Assert.Equal("Information", rows[1][0]);
             Assert.EndsWith(" Agent test: subscriptions received", rows[1][1]);
+            Assert.EndsWith(" Agent test: no version\r\n >>> \r\n >>> Trend Suite", rows[2][1]);
+            Assert.EndsWith(" Agent test: from a source", rows[3][1]);
             // The status bar gets the bare text.
             Assert.Equal(new[] { uiThread + " Error Alert Connection Problem Agent test: download failed" }, statuses);
 

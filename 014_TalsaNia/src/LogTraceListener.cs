@@ -82,14 +82,15 @@ public class LogTraceListener : TraceListener
 		sb.Append(" ");
 		sb.Append(format);
 
-		if (args.Length > 0)
+		if (args != null && args.Length > 0)
 		{
 			foreach (object o in args)
 			{
 				// The type tests are exact: a string subclass cannot exist, but an object whose
 				// type is Exception itself fails IsSubclassOf and falls to the ToString branch,
-				// which gives the same text.
-				if (o.GetType() == typeof(string))
+				// which gives the same text. A null argument takes the string branch and adds an
+				// empty line.
+				if (o == null || o.GetType() == typeof(string))
 				{
 					s = (string)o;
 					sb.Append("\r\n >>> ");

@@ -366,7 +366,11 @@ namespace TalsaNia
                                 info.status = Status.ExpiringSoon;
                                 versionsDialog.Add(info);
                             }
+                            else
+                                versionsDialog.Add(info);
                         }
+                        else
+                            versionsDialog.Add(info);
                     }
                     else
                     {
