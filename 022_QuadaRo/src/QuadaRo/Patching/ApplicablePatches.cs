@@ -98,17 +98,17 @@ namespace QuadaRo.Patching
                             try
                             {
                                 Info info = new Info(pkg);
+                                // Recorded before the release and "newer than installed" tests,
+                                // so downloads for other releases and older ones still raise the
+                                // highest known sequence used against the service.
+                                if (!allLocal.ContainsKey(info.Sequence))
+                                {
+                                    allLocal.Add(info.Sequence, info);
+                                }
                                 // We do want to compare with other downloaded patches and see if there's a newer one
                                 // Don't allow patches for other RTMs to be applicable
                                 if (info.RTMBuild == RTMBuild)
                                 {
-                                    // Recorded before the "newer than installed" test, so
-                                    // older downloads still raise the highest known sequence
-                                    // used against the service.
-                                    if (!allLocal.ContainsKey(info.Sequence))
-                                    {
-                                        allLocal.Add(info.Sequence, info);
-                                    }
                                     // only consider the patches that are newer than the last installed one;
                                     // a download recorded by an earlier refresh still counts
                                     if (lastInstalledSequence == null || info.Sequence > lastInstalledSequence)
