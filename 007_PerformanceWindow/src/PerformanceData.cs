@@ -298,14 +298,15 @@ namespace PerformanceWindow
         }
 
         /// <summary>
-        /// Drops techniques whose pointer is no longer registered in the shared dictionary.
+        /// Drops techniques whose pointer is no longer registered in the shared dictionary, or is
+        /// registered again with a new item, which the rebuild then adds.
         /// </summary>
         internal void RemoveChilds(Dictionary<IntPtr, ATPerformanceItem> data)
         {
             for (int i = _ats.Count - 1; i >= 0; i--)
             {
                 ATPerformanceItem at = _ats[i] as ATPerformanceItem;
-                if (!data.ContainsKey(at.PerformanceInfo))
+                if (!data.ContainsKey(at.PerformanceInfo) || data[at.PerformanceInfo] != at)
                 {
                     _ats.Remove(at);
                 }
