@@ -235,8 +235,9 @@ namespace BribeRo.commonutils
                 // look up the rolling file appender
                 IEnumerable<XElement> appenders = logfileRoot.Elements("appender");
                 // SingleOrDefault throws if two appenders share this name, and returns null if
-                // none does, so the next line then throws.
-                XElement rollingFileAppender = (from e in appenders where e.Attribute("name").Value.Equals("RollingFileAppender") select e).SingleOrDefault();
+                // none does, so the file is then left as it is.
+                XElement rollingFileAppender = (from e in appenders where (string)e.Attribute("name") == "RollingFileAppender" select e).SingleOrDefault();
+                if (rollingFileAppender == null) return;
                 XElement file = rollingFileAppender.Element("file");
                 String logFileConfigValue = file.Attribute("value").Value;
                 // A relative value is resolved against the current working directory, which
