@@ -100,6 +100,7 @@ namespace ZaltaVex
 			catch( Exception ex )
 			{
 				MessageBox.Show( ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error );
+				return;
 			}
 			
 			playingVideo = true;
@@ -233,6 +234,8 @@ namespace ZaltaVex
 		
 		private void mediaElement_MediaFailed(object sender, ExceptionRoutedEventArgs e)
 		{
+			MessageBox.Show( e.ErrorException.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error );
+			Stop();
 		}
 		
 		private void video_slider_DragCompleted(object sender, System.Windows.Controls.Primitives.DragCompletedEventArgs e)
