@@ -64,6 +64,16 @@ namespace Tests
         }
 
         [Fact]
+        public void ResetClearsTheIfTouchPriceThatAnIfTouchRelativePriceAddsTo()
+        {
+            var order = new Order();
+            order.IfTouchPrice.Value.Value = 10.00;
+            order.Reset();
+            order.LimitPrice.Value = new Price { PriceType = AutoPrice.DeltaLITD, Value = 0.5 };
+            Assert.Equal(0.5, order.EffectiveLimitPrice, 6);
+        }
+
+        [Fact]
         public void ChangeIsSetOnlyOnceLastAndPreviousBothHoldValues()
         {
             var quote = new MarketData();

@@ -129,9 +129,10 @@ namespace QuadaRo.Domain.OX.Managed
         /// </summary>
         public Order()
         {
-            // Every field is built here, so they are never null after construction. The exception
-            // is _OrderLeg, which is never assigned in the constructor.
+            // Every field is built here, so they are never null after construction. _OrderLeg
+            // holds the order's one leg.
             _posinfo = new PositionInfo();
+            _OrderLeg = new OrderLeg[] { new OrderLeg() };
 
             _symbol = new SimpleClassProperty<string>("Symbol");
             _symbol.PropertyChanged += OnPropertyChanged;
@@ -248,6 +249,7 @@ namespace QuadaRo.Domain.OX.Managed
             //
             _limitPrice.Reset();
             _stopPrice.Reset();
+            _iftouchPrice.Reset();
             _route.Reset();
             _generatingApp.Reset();
             _expirationdate.Reset();
@@ -294,7 +296,7 @@ namespace QuadaRo.Domain.OX.Managed
         }
         
         /// <summary>
-        /// Returns the first leg. This throws if _OrderLeg was never assigned or is empty.
+        /// Returns the first leg.
         /// </summary>
         public OrderLeg OrderLeg
         {
