@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using QuadaRo.Domain.OX.Managed;
 using Xunit;
 
@@ -71,6 +72,17 @@ namespace Tests
             order.Reset();
             order.LimitPrice.Value = new Price { PriceType = AutoPrice.DeltaLITD, Value = 0.5 };
             Assert.Equal(0.5, order.EffectiveLimitPrice, 6);
+        }
+
+        [Fact]
+        public void ClearingAPropertyRaisesHasValue()
+        {
+            var symbol = new SimpleClassProperty<string>("Symbol");
+            symbol.Value = "MSFT";
+            var raised = new List<string>();
+            symbol.PropertyChanged += (sender, e) => raised.Add(e.PropertyName);
+            symbol.Value = null;
+            Assert.Equal(new[] { "Value", "HasValue" }, raised);
         }
 
         [Fact]

@@ -50,6 +50,10 @@ namespace QuadaRo.Domain.OX.Managed
 
         public void Reset()
         {
+            if (_data is INotifyPropertyChanged)
+            {
+                (_data as INotifyPropertyChanged).PropertyChanged -= new PropertyChangedEventHandler(OnPropertyChange);
+            }
             _data = default(T);
             // Only HasValue is raised here, so listeners of Value get no notice that it was
             // cleared.
@@ -63,7 +67,12 @@ namespace QuadaRo.Domain.OX.Managed
                 if ((_data==null) || (!_data.Equals(value)))
                 {
                     // Read before assigning, because HasValue depends on _data.
-                    bool changeHasValue = (!HasValue);
+                    bool changeHasValue = (HasValue != (value != null));
+                    if (_data is INotifyPropertyChanged)
+                    {
+                        // The replaced value no longer surfaces through OnPropertyChange.
+                        (_data as INotifyPropertyChanged).PropertyChanged -= new PropertyChangedEventHandler(OnPropertyChange);
+                    }
                     _data = value;
                     if (_data is INotifyPropertyChanged)
                     {
