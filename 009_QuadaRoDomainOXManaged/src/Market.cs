@@ -692,12 +692,14 @@ namespace QuadaRo.Domain.OX.Managed {
         }
 
         /// <summary>
-        /// Items are removed without unsubscribing, so a cleared item still raises "Value" here
-        /// when it changes. "HasValue" is raised even during a batch and even if the list was
-        /// already empty. No "Value" notice is raised.
+        /// Items are unsubscribed as they are removed, so a cleared item no longer raises "Value"
+        /// here. "HasValue" is raised even during a batch and even if the list was already empty.
+        /// No "Value" notice is raised.
         /// </summary>
         public void Clear() {
             if (_list != null) { 
+                foreach (T item in _list)
+                    ((INotifyPropertyChanged)item).PropertyChanged -= new PropertyChangedEventHandler(OnPropertyChanged);
                 _list.Clear();
                 RaisePropertyChanged("HasValue");
             }
