@@ -641,9 +641,9 @@ namespace QuadaRo.CustomTradeBar.Applications.ViewModels
                     }
                     else
                     {
-                        // With no quote binding the limit price keeps its previous value, and the
-                        // order is still sent after this message.
+                        // With no quote binding there is no limit price, so the order is not sent.
                         _messageBoxService.ShowError("Limit price button is not configured");
+                        return;
                     }
                 }
             }
