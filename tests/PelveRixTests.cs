@@ -88,7 +88,8 @@ namespace Tests
             Assert.Equal(5, persistence.Loads);
             Assert.Equal(2, persistence.Saves);
 
-            // A file that does not deserialize asks for a retry and is left free to be saved.
+            // A file that does not deserialize asks for a retry and is left free to be saved; so
+            // is one read as bytes.
             string path = Path.Combine(dir, "corrupt.xml");
             File.WriteAllText(path, "<PersistedSample><Name>");
             FilePersistence<PersistedSample> file = new FilePersistence<PersistedSample>(path);
@@ -97,6 +98,8 @@ namespace Tests
             Assert.Equal(PersistAndSync<PersistedSample>.PersistResult.Succeded, file.Save(new PersistedSample { Name = "saved" }));
             Assert.Equal(PersistAndSync<PersistedSample>.PersistResult.Succeded, file.Load(out loaded));
             Assert.Equal("saved", loaded.Name);
+            Assert.NotEmpty(file.ByteArray);
+            Assert.Equal(PersistAndSync<PersistedSample>.PersistResult.Succeded, file.Save(loaded));
         }
 
         [Fact]

@@ -36,11 +36,13 @@ namespace PelveRix.IO
                 if (Path != null)
                 {
                     
-                    FileStream fs = new FileStream(Path, FileMode.Open, FileAccess.Read);
-                    byte[] bytes = new byte[fs.Length];
-                    fs.Read(bytes, 0, (int)fs.Length);
+                    using (FileStream fs = new FileStream(Path, FileMode.Open, FileAccess.Read))
+                    {
+                        byte[] bytes = new byte[fs.Length];
+                        fs.Read(bytes, 0, (int)fs.Length);
 
-                    return bytes;
+                        return bytes;
+                    }
                 }
                 throw new CriticalException("Please specify a Path before converting to a byte array.");
             }
@@ -113,10 +115,10 @@ namespace PelveRix.IO
 
             if (Path != null)
             {
+                XmlTextWriter xmlWriter = null;
                 try
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(T));
-                    XmlTextWriter xmlWriter = null;
                     xmlWriter = new XmlTextWriter(Path, Encoding.UTF8);
                     serializer.Serialize(xmlWriter, targetObject);
                     xmlWriter.Flush();
@@ -124,6 +126,8 @@ namespace PelveRix.IO
                 }
                 catch (System.Exception ex)
                 {
+                    if (xmlWriter != null)
+                        xmlWriter.Close();
                     Log4NetHelper.LogInstance.Error(ex.Message, ex);
                     returnValue = PersistAndSync<T>.PersistResult.Failed;
                 }
