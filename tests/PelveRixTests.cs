@@ -103,6 +103,25 @@ namespace Tests
         }
 
         [Fact]
+        public void AChangeToAFileThatIsThenRemovedKeepsTheObjectAndEndsTheUpdate()
+        {
+            string path = Path.Combine(dir, "removed.xml");
+            new FilePersistence<PersistedSample>(path).Save(new PersistedSample { Name = "kept" });
+            PersistAndSync<PersistedSample>.Synchronizer sync = new PersistAndSync<PersistedSample>.Synchronizer();
+            PersistAndSync<PersistedSample> synced = new PersistAndSync<PersistedSample>(new FilePersistence<PersistedSample>(path), sync);
+            synced.Changed += (b, a) => { };
+
+            File.Delete(path);
+            sync.FireChanged();
+            Thread.Sleep(200);
+            Assert.Equal("kept", synced.Object.Name);
+            // The next change is taken up rather than left waiting for the first.
+            Thread next = new Thread(sync.FireChanged) { IsBackground = true };
+            next.Start();
+            Assert.True(next.Join(2000));
+        }
+
+        [Fact]
         public void AStreamPersistenceLoadsWhatItSavedOnAFileStream()
         {
             using (FileStream stream = new FileStream(Path.Combine(dir, "stream.xml"), FileMode.Create, FileAccess.ReadWrite))

@@ -258,9 +258,13 @@ namespace PelveRix.IO
             // before and after can be the same reference if the Persistence fills in the existing
             // object rather than replacing it.
             T before = this.Object;
-            // Any result other than Succeded, Failed included, is retried every 10 ms with no
-            // limit, and processingUpdate stays true meanwhile, which blocks the sync handlers.
-            if (LoadFromPersistence() != PersistResult.Succeded)
+            PersistResult result = LoadFromPersistence();
+            // A load that does not succeed keeps the object as it was. Retry is tried again every
+            // 10 ms with no limit, and processingUpdate stays true meanwhile, which blocks the sync
+            // handlers; Failed and Create end the update.
+            if (result != PersistResult.Succeded)
+                this.targetObject = before;
+            if (result == PersistResult.Retry)
             {
                 this.asyncLoad.Target = this.DelayedOnChanged;
                 this.asyncLoad.Parameters = null;
@@ -269,14 +273,20 @@ namespace PelveRix.IO
             else
             {
                 T after = this.Object;
-                Changed(before, after);
+                ChangedEvent changed = Changed;
+                if (result == PersistResult.Succeded && changed != null)
+                    changed(before, after);
                 processingUpdate = false;
             }
         }
 
         private void DelayedOnCreate()
         {
-            if (LoadFromPersistence() != PersistResult.Succeded)
+            T before = this.Object;
+            PersistResult result = LoadFromPersistence();
+            if (result != PersistResult.Succeded)
+                this.targetObject = before;
+            if (result == PersistResult.Retry)
             {
                 this.asyncLoad.Target = this.DelayedOnCreate;
                 this.asyncLoad.Parameters = null;
@@ -285,7 +295,9 @@ namespace PelveRix.IO
             else
             {
                 T created = this.Object;
-                Created(created);
+                CreatedEvent createdEvent = Created;
+                if (result == PersistResult.Succeded && createdEvent != null)
+                    createdEvent(created);
                 processingUpdate = false;
             }
 
@@ -303,34 +315,40 @@ namespace PelveRix.IO
         #region Private Methods
         private void sync_Created()
         {
-            // This busy-waits on the watcher's thread until the earlier update finishes. The flag
-            // is not locked, so two events can still both pass this check.
-            while (processingUpdate)
-                Thread.Sleep(retryInMilliseconds);
-
-            if ((Created != null) && (!processingUpdate))
+            // This busy-waits on the watcher's thread until the earlier update finishes. The check
+            // and the setting of the flag are locked, so only one event at a time passes them.
+            lock (this.asyncLoad)
             {
-                processingUpdate = true;
+                while (processingUpdate)
+                    Thread.Sleep(retryInMilliseconds);
 
-                this.asyncLoad.Target = this.DelayedOnCreate;
-                this.asyncLoad.Parameters = null;
-                this.asyncLoad.Delay("DelayedOnCreate", retryInMilliseconds);
+                if ((Created != null) && (!processingUpdate))
+                {
+                    processingUpdate = true;
+
+                    this.asyncLoad.Target = this.DelayedOnCreate;
+                    this.asyncLoad.Parameters = null;
+                    this.asyncLoad.Delay("DelayedOnCreate", retryInMilliseconds);
+                }
             }
             
         }
 
         private void sync_Changed()
         {
-            while (processingUpdate)
-                Thread.Sleep(retryInMilliseconds);
-
-            if ((Changed != null) && (!processingUpdate))
+            lock (this.asyncLoad)
             {
-                processingUpdate = true;
+                while (processingUpdate)
+                    Thread.Sleep(retryInMilliseconds);
 
-                this.asyncLoad.Target = this.DelayedOnChanged;
-                this.asyncLoad.Parameters = null;
-                this.asyncLoad.Delay("DelayedOnChanged", retryInMilliseconds);
+                if ((Changed != null) && (!processingUpdate))
+                {
+                    processingUpdate = true;
+
+                    this.asyncLoad.Target = this.DelayedOnChanged;
+                    this.asyncLoad.Parameters = null;
+                    this.asyncLoad.Delay("DelayedOnChanged", retryInMilliseconds);
+                }
             }
 
         }
