@@ -28,16 +28,16 @@ namespace PelveRix.IO
 
         #region Public Methods
         /// <summary>
-        /// Events are enabled before the handlers are attached, so a change in between is missed.
+        /// Events are enabled after the handlers are attached, so no change in between is missed.
         /// FileSystemWatcher raises them on thread-pool threads.
         /// </summary>
         public override void Init()
         {
             fileWatcher = new FileSystemWatcher(System.IO.Path.GetDirectoryName(this.Path), System.IO.Path.GetFileName(this.Path));
-            fileWatcher.EnableRaisingEvents = true;
             fileWatcher.Created += fileWatcher_Created;
             fileWatcher.Changed += fileWatcher_Changed;
             fileWatcher.Deleted += fileWatcher_Deleted;
+            fileWatcher.EnableRaisingEvents = true;
 
         }
         
