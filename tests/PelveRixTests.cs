@@ -183,5 +183,16 @@ namespace Tests
             Assert.Equal("<settings><item name=\"password\">secret</item></settings>", doc.OuterXml);
             Assert.Throws<CriticalException>(() => GeneralUtils.DecryptXmlDocument(doc, tripleDes.Key, tripleDes.IV, CipherMode.CBC, PaddingMode.PKCS7));
         }
+
+        [Fact]
+        public void ALogKeepsTheTextCommentsAndOtherElementsOfAnItem()
+        {
+            string path = Path.Combine(dir, "log.xml");
+            File.WriteAllText(path, "<log><task name=\"t\">note<!--c--><warning name=\"w\" /><comment name=\"c\" /></task></log>");
+            Log log = new Log();
+            log.Load(path);
+            log.Save(path);
+            Assert.Contains("note<!--c--><warning name=\"w\" /><comment name=\"c\" /></task>", File.ReadAllText(path));
+        }
     }
 }

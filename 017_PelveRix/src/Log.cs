@@ -73,8 +73,8 @@ namespace PelveRix
             if (curItem == null)
                 curItem = currentItem;
 
-            if (currentItem.Parent != null)
-                currentItem = currentItem.Parent;
+            if (curItem.Parent != null)
+                currentItem = curItem.Parent;
         }
 
         public void ChildAdded(Item item)
@@ -112,23 +112,21 @@ namespace PelveRix
             catch (Exception ex)
             {
                 Log4NetHelper.LogInstance.Error(ex.Message, ex);
-                // Rethrowing with "throw (ex)" resets the stack trace to this line; log4net still
-                // gets the original exception first.
-                throw (ex); 
+                throw;
             }
         }
 
         /// <summary>
-        /// Errors are logged and swallowed, so a caller cannot tell a failed save from a good one.
+        /// Errors are logged and rethrown, so a caller can tell a failed save from a good one.
         /// </summary>
         public void Save(string path)
         {
+            XmlWriter xmlWriter = null;
             try
             {
 
-                // If SaveOptimized throws, Close is never reached and the writer keeps the file
-                // open until it is finalized.
-                XmlWriter xmlWriter = XmlWriter.Create(path);
+                // If SaveOptimized throws, the catch closes the writer so the file is not left open.
+                xmlWriter = XmlWriter.Create(path);
                 // Only the root gets a fresh timestamp on save; child items keep the dates they
                 // were logged with.
                 TopItem.DateLogged = DateTime.Now;
@@ -136,7 +134,13 @@ namespace PelveRix
                 xmlWriter.Flush();
                 xmlWriter.Close();
             }
-            catch (Exception ex) { Log4NetHelper.LogInstance.Error(ex.Message, ex); }
+            catch (Exception ex)
+            {
+                Log4NetHelper.LogInstance.Error(ex.Message, ex);
+                if (xmlWriter != null)
+                    xmlWriter.Close();
+                throw;
+            }
         }
         #endregion
 
@@ -356,6 +360,7 @@ namespace PelveRix
                 {
                     Log4NetHelper.LogInstance.Error(ex.Message, ex);
                     Log.Item item = new Log.Item();
+                    item.Type = Types.exception;
                     item.Name = "exception";
                     item.Description = ex.Message;
                     AddItem(item);
@@ -430,10 +435,9 @@ namespace PelveRix
 
                 foreach (XmlNode node in xmlElement.ChildNodes)
                 {
-                    // Casting every child node to XmlElement throws on text, comment or whitespace
-                    // nodes.
-                    childelement = (XmlElement)node;
-                    if (IsValidType(childelement.Name))
+                    // Text, comments and elements of other types are all kept, in order, as raw XML.
+                    childelement = node as XmlElement;
+                    if (childelement != null && IsValidType(childelement.Name))
                     {
                         item = new Item();
                         // The child is attached before it is loaded, so AddedItem fires while the
@@ -442,7 +446,7 @@ namespace PelveRix
                         item.Load(childelement);
                     }
                     else
-                        this.associatedXml = childelement.OuterXml;
+                        this.associatedXml += node.OuterXml;
                 }
             }
 
