@@ -184,6 +184,23 @@ namespace Tests
             Assert.Throws<CriticalException>(() => GeneralUtils.DecryptXmlDocument(doc, tripleDes.Key, tripleDes.IV, CipherMode.CBC, PaddingMode.PKCS7));
         }
 
+        [System.Xml.Serialization.XmlRoot("sample")]
+        public class AttributedSample
+        {
+            [System.Xml.Serialization.XmlAttribute]
+            public string Id;
+            public string Name;
+        }
+
+        [Fact]
+        public void SerializationUtilKeepsTheRootNameAndItsAttributes()
+        {
+            object read = new AttributedSample();
+            SerializationUtil.DeserializeObject(ref read, SerializationUtil.SerializeObject(new AttributedSample { Id = "7", Name = "one" }));
+            Assert.Equal("7", ((AttributedSample)read).Id);
+            Assert.Equal("one", ((AttributedSample)read).Name);
+        }
+
         [Fact]
         public void ALogKeepsTheTextCommentsAndOtherElementsOfAnItem()
         {

@@ -56,6 +56,10 @@ namespace PelveRix
                 XmlElement newRoot = doc.CreateElement(ROOT);
                 newRoot.SetAttribute(NAME, theOnlyRoot.Name);
                 newRoot.SetAttribute(TYPE, pObject.GetType().FullName);
+                // members kept as attributes of the root go along (namespace declarations do not)
+                foreach (XmlAttribute attribute in theOnlyRoot.Attributes)
+                    if (attribute.Name != NAME && attribute.Name != TYPE && attribute.NamespaceURI != "http://www.w3.org/2000/xmlns/")
+                        newRoot.SetAttributeNode((XmlAttribute)attribute.Clone());
                 
                 string innerXml = theOnlyRoot.InnerXml;
                 newRoot.InnerXml = innerXml;
@@ -67,7 +71,7 @@ namespace PelveRix
             catch (Exception e)
             {
                 Log4NetHelper.LogInstance.Error(e);
-                throw e;
+                throw;
             }
         }
 
@@ -84,8 +88,11 @@ namespace PelveRix
                 doc.LoadXml(pXmlizedString);
                 XmlElement theOnlyRoot = doc.DocumentElement;
 
-                string newTag = pObject.GetType().Name;
+                string newTag = theOnlyRoot.GetAttribute(NAME);
                 XmlElement newRoot = doc.CreateElement(newTag);
+                foreach (XmlAttribute attribute in theOnlyRoot.Attributes)
+                    if (attribute.Name != NAME && attribute.Name != TYPE)
+                        newRoot.SetAttributeNode((XmlAttribute)attribute.Clone());
                 string innerXml = theOnlyRoot.InnerXml;
                 newRoot.InnerXml = innerXml;
                 doc.RemoveChild(theOnlyRoot);
@@ -102,7 +109,7 @@ namespace PelveRix
             catch (Exception e)
             {
                 Log4NetHelper.LogInstance.Error(pXmlizedString, e);
-                throw e;
+                throw;
             }
         }
 
