@@ -211,5 +211,12 @@ namespace Tests
             log.Save(path);
             Assert.Contains("note<!--c--><warning name=\"w\" /><comment name=\"c\" /></task>", File.ReadAllText(path));
         }
+
+        [Fact]
+        public void ATraceWithANullArgumentIsTaken()
+        {
+            // A verbose event reaches no log manager.
+            new LogTraceListener().TraceEvent(null, "test", System.Diagnostics.TraceEventType.Verbose, 0, "{0} {1}", "source", null);
+        }
     }
 }

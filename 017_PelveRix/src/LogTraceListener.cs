@@ -39,11 +39,13 @@ namespace PelveRix
             // Among string arguments, the first one in args becomes the source and any later one
             // becomes the priority; the last such string wins. The match is by reference, so a
             // later argument that is the same string instance as args[0] is treated as the source
-            // too. A null argument throws on GetType.
+            // too. A null argument is skipped.
             if (args.Length > 0)
             {
                 foreach (object arg in args)
                 {
+                    if (arg == null)
+                        continue;
                     if (arg.GetType() == typeof(string))
                     {
                         if (arg == args[0])                        
