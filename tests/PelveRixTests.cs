@@ -218,5 +218,14 @@ namespace Tests
             // A verbose event reaches no log manager.
             new LogTraceListener().TraceEvent(null, "test", System.Diagnostics.TraceEventType.Verbose, 0, "{0} {1}", "source", null);
         }
+
+        [Fact]
+        public void AFileReadToAByteArrayCanBeWrittenAgain()
+        {
+            string path = Path.Combine(dir, "bytes.bin");
+            File.WriteAllBytes(path, new byte[] { 1, 2 });
+            Assert.Equal(new byte[] { 1, 2 }, GeneralUtils.ReadFileToByteArray(path));
+            File.WriteAllBytes(path, new byte[] { 3 });
+        }
     }
 }

@@ -152,6 +152,9 @@ namespace PelveRix
  {
    RegistryKey rkLocalMachine = Registry.LocalMachine;
    RegistryKey versionRegKey = rkLocalMachine.OpenSubKey(GetRegistryRootKey());
+   // No versions key means no configuration is installed.
+   if (versionRegKey == null)
+       return new string[0];
    return versionRegKey.GetSubKeyNames();
  }
 
@@ -496,6 +499,7 @@ namespace PelveRix
    byte[] file_array = new byte[file_length];
 
    file_stream.Read(file_array, 0, file_array.Length);
+   file_stream.Close();
 
    MemoryStream memory_stream = new MemoryStream(file_array);
 
@@ -677,7 +681,7 @@ namespace PelveRix
    // access.
    if (SNProcessServerRK == null)
    {
-    rk.CreateSubKey(strKey);
+    rk.CreateSubKey(strKey).Close();
     SNProcessServerRK = rk.OpenSubKey(strKey, true);
    }
 
@@ -685,6 +689,7 @@ namespace PelveRix
    // keys, so the two stay in step.
    int iValue = (value == true) ? 1 : 0;  
    SNProcessServerRK.SetValue("SNProcessServer", iValue);
+   SNProcessServerRK.Close();
 
    string ieStrKey =  registryRootKey + activeConfiguration + "\\Internet Browser\\Diagnostics";
 
@@ -692,11 +697,12 @@ namespace PelveRix
    RegistryKey ieSNProcessServerRK = rk.OpenSubKey(ieStrKey, true);
    if (ieSNProcessServerRK == null)
    {
-    rk.CreateSubKey(ieStrKey);
+    rk.CreateSubKey(ieStrKey).Close();
     ieSNProcessServerRK = rk.OpenSubKey(ieStrKey, true);
    }
 
    ieSNProcessServerRK.SetValue("SNProcessServer", iValue);
+   ieSNProcessServerRK.Close();
   }
 
   /// <summary>
@@ -714,12 +720,13 @@ namespace PelveRix
    RegistryKey SNProcessServerRK = rk.OpenSubKey(strKey, true);
    if (SNProcessServerRK == null)
    {
-    rk.CreateSubKey(strKey);
+    rk.CreateSubKey(strKey).Close();
     SNProcessServerRK = rk.OpenSubKey(strKey, true);
    }
 
    int linkValue = (value == true) ? 1 : 0;
    SNProcessServerRK.SetValue("LinkRange", linkValue);
+   SNProcessServerRK.Close();
   }
 
   public static void DisablePlatformPopups()
@@ -731,12 +738,13 @@ namespace PelveRix
       RegistryKey rk = retKey.OpenSubKey(strKey, true);
       if (rk == null)
       {
-          retKey.CreateSubKey(strKey);
+          retKey.CreateSubKey(strKey).Close();
           rk = retKey.OpenSubKey(strKey, true);
       }
    
       rk.SetValue( "AppRunOnce", 1);
       rk.SetValue( "SimulatorDisclaimerShownOnce", 1);
+      rk.Close();
    
    }
 
