@@ -227,5 +227,24 @@ namespace Tests
             Assert.Equal(new byte[] { 1, 2 }, GeneralUtils.ReadFileToByteArray(path));
             File.WriteAllBytes(path, new byte[] { 3 });
         }
+
+        [Fact]
+        public void RestoringAWorkareaWithoutABackupKeepsItsBinFolder()
+        {
+            string install = Directory.CreateDirectory(Path.Combine(dir, "install")).FullName;
+            string key = StrategyNetwork.InstallFolder(install, "10.00.01");
+            try
+            {
+                string bin = install + "\\MyWork\\Bin";
+                Directory.CreateDirectory(bin);
+                File.WriteAllText(Path.Combine(bin, "a.ell"), "compiled");
+                PelveRix.EasyLanguage.Utils.RestoreWorkareaBin(Path.Combine(dir, "none"));
+                Assert.True(File.Exists(Path.Combine(bin, "a.ell")));
+            }
+            finally
+            {
+                Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(key);
+            }
+        }
     }
 }

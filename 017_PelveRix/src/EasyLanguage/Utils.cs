@@ -70,10 +70,13 @@ namespace PelveRix.EasyLanguage
 
         /// <summary>
         /// Wipes the current Bin folder completely before copying. Directory.Delete throws if Bin
-        /// does not exist, and only *.ell files from the backup are restored.
+        /// does not exist, and only *.ell files from the backup are restored. Without a backup
+        /// folder the Bin folder is left as it is.
         /// </summary>
         public static void RestoreWorkareaBin(string backupLocation)
         {
+            if (!Directory.Exists(backupLocation))
+                return;
             string binLocation = GetCurrentWorkareaDirectory() + @"\Bin";
             Directory.Delete(binLocation, true);
             Directory.CreateDirectory(binLocation);
