@@ -24,21 +24,24 @@ namespace PelveRix
         public static extern bool FreeLibrary([InAttribute()] System.IntPtr hModule);
 
         /// <summary>
-        /// FreeLibrary is called until it fails, dropping every reference count on the module,
-        /// including loads made elsewhere in the process.
+        /// Drops the one reference count that the matching LoadLibrary took, so loads made
+        /// elsewhere in the process keep the module.
         /// </summary>
         public static void FreeLibraryDotNet(System.IntPtr hModule)
         {
-            while (FreeLibrary(hModule)) ;
+            FreeLibrary(hModule);
         }
 
         public static Delegate GetFunctionDelegate(IntPtr pDll, string name, Type type)
         {
                 IntPtr lpfnGetProcessID = GetProcAddress(pDll, name);
-                if (lpfnGetProcessID == IntPtr.Zero)
-                    lpfnGetProcessID = GetProcAddressInt(pDll, Convert.ToInt32(name));
+                int ordinal;
+                if (lpfnGetProcessID == IntPtr.Zero && Int32.TryParse(name, out ordinal))
+                    lpfnGetProcessID = GetProcAddressInt(pDll, ordinal);
 
-                // A null pointer from both lookups makes GetDelegateForFunctionPointer throw.
+                // A missing export gives null, which the callers check for.
+                if (lpfnGetProcessID == IntPtr.Zero)
+                    return null;
                 return (Delegate)Marshal.GetDelegateForFunctionPointer(
                                         lpfnGetProcessID, type);
 

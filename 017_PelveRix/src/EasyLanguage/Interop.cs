@@ -114,7 +114,7 @@ namespace PelveRix.EasyLanguage
             SwitchPath(false);
             pDll = NativeMethods.LoadLibrary(Utils.GetEasyLanguageLibraryName());
             OR_Lib_COMInit OR_Lib_COMInit = GetDelegate<OR_Lib_COMInit>("_OR_Lib_COMInit@0");
-            OR_Lib_Init OR_Lib_Init = GetDelegate<OR_Lib_Init>("OR_Lib_Init");
+            OR_Lib_Init OR_Lib_Init = GetDelegate<OR_Lib_Init>("_OR_Lib_Init@0");
             OR_Lib_COMInit();
             OR_Lib_Init();
         }
