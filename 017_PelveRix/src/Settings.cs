@@ -210,7 +210,7 @@ namespace PelveRix
                             value.encrypted = Convert.ToBoolean(encryptedFlag);
                         }
 
-                        dictionaryNameValue.Add(xmlElement.GetAttribute("name"), value);
+                        dictionaryNameValue[xmlElement.GetAttribute("name")] = value;
                     }
 
                     // immediately after we loaded the values, saved it back using
@@ -275,6 +275,7 @@ namespace PelveRix
             {
                 Log4NetHelper.LogInstance.Error(ex.Message, ex);
                 Trace.TraceError(this.ToString(), new object[] { ex });
+                throw;
             }
         }
 
