@@ -106,10 +106,13 @@ namespace PelveRix
 
         /// <summary>
         /// Runs on a thread-pool thread, not the caller's. Reset comes first so Waiting is false
-        /// and Delay can start a new timer while Target runs.
+        /// and Delay can start a new timer while Target runs. A timer that Delay or Reset has
+        /// since replaced or stopped was cancelled, so it neither resets the new one nor runs.
         /// </summary>
         public void AsyncTimerHandler(Object sender, System.Timers.ElapsedEventArgs e)
         {
+            if (sender != timerForDelayedEvent)
+                return;
             Reset();
             // Target must be set and Parameters must match its signature, or DynamicInvoke throws
             // on the timer thread.

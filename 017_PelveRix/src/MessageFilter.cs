@@ -34,6 +34,10 @@ namespace PelveRix
 
         int IOleMessageFilter.RetryRejectedCall(IntPtr hTaskCallee, int dwTickCount, int dwRejectType)
         {
+            // Only a call the server asks to retry later (SERVERCALL_RETRYLATER, 2) is retried;
+            // one rejected outright is cancelled.
+            if (dwRejectType != 2)
+                return -1;
             Trace.TraceWarning("Retrying Call...", this.ToString());
             // A return of 1000 tells COM to retry after 1000 ms and never cancel, so a server that
             // stays busy blocks the caller for as long as that lasts.

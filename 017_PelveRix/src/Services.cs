@@ -138,6 +138,10 @@ namespace PelveRix
                 {
                     atType = atPricingModelType;
                 }
+                else if (whType == WH_POSSEARCH)
+                {
+                    atType = atSearchStrategyType;
+                }
                 else if ((whType == WH_FUNCTION) || (whType == WH_BIFUNC))
                 {
                     atType = atFunctionType;
