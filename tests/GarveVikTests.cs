@@ -1,8 +1,12 @@
 using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
+using System.Runtime.Serialization;
 using System.Threading;
+using GarveVik.applications;
+using GarveVik.common;
 using GarveVik.commons;
+using PelveRix;
 using Xunit;
 
 namespace Tests
@@ -10,7 +14,7 @@ namespace Tests
     /// <summary>
     /// GarveVik's fan-out of the agent's callbacks to the COM client's handlers: each handler is run
     /// on its own thread and retried, busy COM errors do not use up a retry, and a handler that
-    /// keeps failing is dropped.
+    /// keeps failing is dropped. Also a disconnected application client's calls.
     /// </summary>
     public class GarveVikTests
     {
@@ -81,6 +85,22 @@ namespace Tests
             Thread.Sleep(100);
             Assert.Equal(6, calls);
             Assert.True(manager.Contains(busy));
+        }
+
+        [Fact]
+        public void ADisconnectedApplicationClientsCallFailsInsteadOfRestoringTheSessionWithoutEnd()
+        {
+            // Disconnect leaves the client inactive and without a proxy.
+            ApplicationClient client = (ApplicationClient)FormatterServices.GetUninitializedObject(typeof(ApplicationClient));
+            Exception thrown = null;
+            ConnectionManager.SessionID = 7;
+            Thread caller = new Thread(() => { try { client.getStatus(); } catch (Exception ex) { thrown = ex; } });
+            caller.Start();
+            bool returned = caller.Join(3000);
+            ConnectionManager.SessionID = -1;
+            caller.Join();
+            Assert.True(returned);
+            Assert.IsType<CriticalException>(thrown);
         }
     }
 }

@@ -198,7 +198,8 @@ namespace GarveVik.applications
                     Log4NetHelper.LogInstance.Error("Service could not be initialized");
                     m_proxy = null;
                 }
-                else
+                // An inactive client has built no proxy, so there is nothing to restore.
+                else if (active)
                 {
                     int id = GarveVik.common.ConnectionManager.SessionID;
                     // Only positive session ids and non-negative statuses count as known values
