@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using System.Threading;
@@ -14,7 +15,7 @@ namespace Tests
     /// <summary>
     /// GarveVik's fan-out of the agent's callbacks to the COM client's handlers: each handler is run
     /// on its own thread and retried, busy COM errors do not use up a retry, and a handler that
-    /// keeps failing is dropped. Also a disconnected application client's calls.
+    /// keeps failing is dropped. Also the application client's name and its calls once disconnected.
     /// </summary>
     public class GarveVikTests
     {
@@ -101,6 +102,16 @@ namespace Tests
             caller.Join();
             Assert.True(returned);
             Assert.IsType<CriticalException>(thrown);
+        }
+
+        [Fact]
+        public void ARebuiltApplicationClientSubscribesUnderTheSameName()
+        {
+            MethodInfo setClientID = typeof(ApplicationClient).GetMethod("setClientID", BindingFlags.NonPublic | BindingFlags.Static);
+            ApplicationClient.SubscriptionID = " Charting";
+            setClientID.Invoke(null, null);
+            setClientID.Invoke(null, null);
+            Assert.Equal("ApplicationClient Charting", typeof(ApplicationClient).GetField("clientID", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
         }
     }
 }

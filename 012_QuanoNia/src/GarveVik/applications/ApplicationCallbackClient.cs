@@ -221,13 +221,13 @@ namespace GarveVik.applications
         }
 
         /// <summary>
-        /// Runs once per process since the singleton is built once; the name is the base plus the
-        /// subscription id at that moment.
+        /// Runs in the constructor; the name is the base plus the subscription id at that moment,
+        /// so a client built again does not append the id twice.
         /// </summary>
         private static void setClientID()
         {
             //update the client name
-            clientID = clientID + SubscriptionID;
+            clientID = "ApplicationClient" + SubscriptionID;
 
             Log4NetHelper.LogInstance.Debug(clientID + " created");
         }
