@@ -190,11 +190,10 @@ namespace GarveVik.applications
                     }
                 }
 
-                // Clearing m_Instance makes the next Instance access build a fresh client.
+                // The singleton is kept with its subscribers; the next call rebuilds the proxy.
                 if (!luck)
                 {
                     //give up
-                    m_Instance = null;
                     Log4NetHelper.LogInstance.Error("Service could not be initialized");
                     m_proxy = null;
                 }

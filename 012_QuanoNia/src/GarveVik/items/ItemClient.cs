@@ -89,8 +89,8 @@ namespace GarveVik.items
 
         /// <summary>
         /// Retries _InitializeProxy up to 5 times, sleeping 1 s after each failure, while holding
-        /// lockkey. If all attempts fail, the singleton and the proxy are both cleared, so the next
-        /// Instance access builds a fresh client.
+        /// lockkey. If all attempts fail, the proxy is cleared and the next call rebuilds it; the
+        /// singleton is kept with its subscribers.
         /// </summary>
         private void InitializeProxy()
         {
@@ -116,9 +116,7 @@ namespace GarveVik.items
 
                 if (!success)
                 {
-                    // Clearing the static instance makes Instance construct a new client next
-                    // time. This object is left with a null proxy.
-                    m_Instance = null;
+                    // This object stays the singleton, left with a null proxy.
                     Log4NetHelper.LogInstance.Error("Service could not be initialized");
                     this.m_proxy = null;
                 }

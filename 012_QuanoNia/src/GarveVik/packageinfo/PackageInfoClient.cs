@@ -120,8 +120,8 @@ namespace GarveVik.packageinfo
         }
 
         /// <summary>
-        /// Up to 5 attempts with 1 s sleeps under lockkey. On total failure the singleton and the
-        /// proxy are cleared.
+        /// Up to 5 attempts with 1 s sleeps under lockkey. On total failure the proxy is cleared;
+        /// the singleton is kept with its subscribers.
         /// </summary>
         private void InitializeProxy()
         {
@@ -148,7 +148,6 @@ namespace GarveVik.packageinfo
 
                 if (!success)
                 {
-                    m_Instance = null;
                     Log4NetHelper.LogInstance.Error("Service could not be initialized");
                     this.m_proxy = null;
                 }
