@@ -64,7 +64,7 @@ namespace GarveVik.commons
             }
             // A delegate that has failed MaxRetries times is unregistered. With the defaults, that
             // is after 10 non-busy failures, about 1 second apart.
-            if (!completed && delegateManager.Contains(del))
+            if (!completed && attempts >= delegateManager.MaxRetries && delegateManager.Contains(del))
             {
                 Log4NetHelper.LogInstance.Error("Delegate has been removed " + del.Method + " " + del.Target);
                 delegateManager.removeDelegate(del);
