@@ -21,8 +21,8 @@ namespace QuanoNia.Client
     {
         #region private variables
         /// <summary>
-        /// Shared per instance by the constructor, event subscription, session loading and
-        /// disconnect, so these never overlap on one object.
+        /// Shared per instance by the constructor, session loading and disconnect, so these never
+        /// overlap on one object.
         /// </summary>
         object lockkey = new object();
 
@@ -204,16 +204,17 @@ namespace QuanoNia.Client
         /// instances never subscribe their own handlers.
         /// </summary>
         static bool initialized = false;
+        static object initializedKey = new object();
 
         /// <summary>
-        /// Double-checked so concurrent callers subscribe exactly once, but the lock is per
-        /// instance, so the recheck under it is what prevents a duplicate.
+        /// Double-checked so concurrent callers subscribe exactly once; the lock is static like the
+        /// flag it guards.
         /// </summary>
         void SubscribeToEvents()
         {
             if (!initialized)
             {
-                lock (lockkey)
+                lock (initializedKey)
                 {
                     if (!initialized)
                     {
