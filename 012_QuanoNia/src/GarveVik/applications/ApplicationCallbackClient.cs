@@ -271,6 +271,10 @@ namespace GarveVik.applications
                             //close it
                             m_proxy.Close();
                         }
+                        else
+                        {
+                            m_proxy.Abort();
+                        }
                     }
 
                     GarveVik.common.ConnectionManager.ConnectToService();

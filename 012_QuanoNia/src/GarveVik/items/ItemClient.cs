@@ -171,6 +171,10 @@ namespace GarveVik.items
                         {
                             m_proxy.Close();
                         }
+                        else
+                        {
+                            m_proxy.Abort();
+                        }
                     }
 
                     // The service must be running before the pipe endpoint can be reached.

@@ -200,6 +200,10 @@ namespace GarveVik.packageinfo
                         {
                             m_proxy.Close();
                         }
+                        else
+                        {
+                            m_proxy.Abort();
+                        }
                     }
 
                     ConnectionManager.ConnectToService();
