@@ -530,17 +530,22 @@ namespace GarveVik.applications
                 {
                     m_Instance.active = false;
 
-                    if (m_Instance.m_proxy != null)
+                    try
                     {
-                        m_Instance.m_proxy.Close();
+                        if (m_Instance.m_proxy != null)
+                        {
+                            m_Instance.m_proxy.Close();
+                        }
                     }
+                    finally
+                    {
+                        //unsubscribe all events
+                        m_Instance.feedStatusChanged.Stop();
+                        m_Instance.SessionChanged.Stop();
+                        m_Instance.SubscriptionsProcessed.Stop();
 
-                    //unsubscribe all events
-                    m_Instance.feedStatusChanged.Stop();
-                    m_Instance.SessionChanged.Stop();
-                    m_Instance.SubscriptionsProcessed.Stop();
-
-                    m_Instance.m_proxy = null;
+                        m_Instance.m_proxy = null;
+                    }
                 }
             }
         }

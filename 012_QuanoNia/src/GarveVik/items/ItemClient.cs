@@ -416,17 +416,23 @@ namespace GarveVik.items
                 if (m_Instance != null)
                 {
                     m_Instance.active = false;
-                    if (m_Instance.m_proxy != null)
-                        m_Instance.m_proxy.Close();
-                    m_Instance.itemsAdded.Stop();
-                    m_Instance.itemsUpdated.Stop();
-                    m_Instance.itemsRemoved.Stop();
-                    m_Instance.versionsAdded.Stop();
-                    m_Instance.versionsUpdated.Stop();
-                    m_Instance.versionsRemoved.Stop();
-                    m_Instance.expiredAllItems.Stop();
+                    try
+                    {
+                        if (m_Instance.m_proxy != null)
+                            m_Instance.m_proxy.Close();
+                    }
+                    finally
+                    {
+                        m_Instance.itemsAdded.Stop();
+                        m_Instance.itemsUpdated.Stop();
+                        m_Instance.itemsRemoved.Stop();
+                        m_Instance.versionsAdded.Stop();
+                        m_Instance.versionsUpdated.Stop();
+                        m_Instance.versionsRemoved.Stop();
+                        m_Instance.expiredAllItems.Stop();
 
-                    m_Instance.m_proxy = null;
+                        m_Instance.m_proxy = null;
+                    }
                 }
             }
         }

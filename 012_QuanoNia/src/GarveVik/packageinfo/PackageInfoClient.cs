@@ -337,12 +337,18 @@ namespace GarveVik.packageinfo
                 if (m_Instance != null)
                 {
                     m_Instance.active = false;
-                    if (m_Instance.m_proxy != null)
-                        m_Instance.m_proxy.Close();
-                    m_Instance.receivedErrors.Stop();
-                    m_Instance.receivedInfos.Stop();
-                    m_Instance.requestInfos.Stop();
-                    m_Instance.m_proxy = null;
+                    try
+                    {
+                        if (m_Instance.m_proxy != null)
+                            m_Instance.m_proxy.Close();
+                    }
+                    finally
+                    {
+                        m_Instance.receivedErrors.Stop();
+                        m_Instance.receivedInfos.Stop();
+                        m_Instance.requestInfos.Stop();
+                        m_Instance.m_proxy = null;
+                    }
                 }
             }
         }
