@@ -17,6 +17,10 @@ using ElveRix;
 using ElveRix.applications;
 using ElveRix.callbacksubscriptions;
 using ElveRix.subscriptions;
+using log4net.Appender;
+using log4net.Config;
+using log4net.Core;
+using log4net.Repository.Hierarchy;
 using Microsoft.Win32;
 using PelveRix;
 using StrategyNetworkProxy.proxies.packageservice;
@@ -331,6 +335,12 @@ namespace Tests
             public void OnApplicationClosing() { }
         }
 
+        public class LogHook : AppenderSkeleton
+        {
+            public Action<string> Logged;
+            protected override void Append(LoggingEvent loggingEvent) { Logged(loggingEvent.RenderedMessage); }
+        }
+
         [Fact]
         public void SessionAndFeedStatusChangesReachTheSubscribedApplicationClients()
         {
@@ -340,23 +350,41 @@ namespace Tests
             ApplicationCallback callback = new ApplicationCallback();
             DuplexChannelFactory<IApplicationServer> factory = new DuplexChannelFactory<IApplicationServer>(new InstanceContext(callback),
                 new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://127.0.0.1:18753/ApplicationServer"));
+            LogHook hook = new LogHook();
             try
             {
-                factory.CreateChannel().Subscribe("ElveRixTests");
+                IApplicationServer server = factory.CreateChannel();
+                // A notice queued after a push has ended, before the push clears its flag, is sent.
+                ApplicationCallback local = new ApplicationCallback();
+                using (new OperationContextScope((IContextChannel)server))
+                    SubscriptionManagerRepository<IApplicationCallback>.Instance.Subscribe("LateClient", local);
+                SubscriptionQueue<IApplicationCallback> queue = new SubscriptionQueue<IApplicationCallback>("OnSessionChanged") { CallbackMethodName = "LateQueue" };
+                int late = 0;
+                hook.Logged = message => { if (message.StartsWith("finished executing notification in the queue LateQueue") && Interlocked.Exchange(ref late, 1) == 0) queue.notifyCallbacks(1508); };
+                BasicConfigurator.Configure(hook);
+                queue.notifyCallbacks(1507);
+                string notice;
+                List<string> notices = new List<string>();
+                while (notices.Count < 2 && local.Notices.TryTake(out notice, 10000))
+                    notices.Add(notice);
+                SubscriptionManagerRepository<IApplicationCallback>.Instance.Unsubscribe("LateClient", local);
+                Assert.Equal(new[] { "session 1507", "session 1508" }, notices);
+                notices.Clear();
+
+                server.Subscribe("ElveRixTests");
                 SpinWait.SpinUntil(() => SubscriptionManagerRepository<IApplicationCallback>.Instance.getAllCallbacks().Any(pair => pair.Key == "ElveRixTests"), 10000);
 
                 ApplicationSingleton.Instance.setSessionID(1504);
                 int feedStatus = ApplicationSingleton.Instance.getFeedStatus() == 3 ? 4 : 3;
                 ApplicationSingleton.Instance.setFeedStatus(feedStatus);
 
-                string notice;
-                List<string> notices = new List<string>();
                 while (notices.Count < 2 && callback.Notices.TryTake(out notice, 10000))
                     notices.Add(notice);
                 Assert.Equal(new[] { "session 1504", "feed " + feedStatus }, notices.OrderByDescending(n => n));
             }
             finally
             {
+                ((Hierarchy)log4net.LogManager.GetRepository()).Root.RemoveAppender(hook);
                 factory.Abort();
                 host.Close();
             }

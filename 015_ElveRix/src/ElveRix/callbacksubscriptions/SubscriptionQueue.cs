@@ -35,6 +35,7 @@ namespace ElveRix.callbacksubscriptions
         private System.Reflection.MethodInfo method;
         private DelegateUtils.NoParameter delpush = null;
         private Object pushLock = new Object();
+        private bool pushAgain = false;
 
         public SubscriptionQueue(string callbackMethodName)
         {
@@ -78,17 +79,40 @@ namespace ElveRix.callbacksubscriptions
         public void pushNotifications()
         {
             // At most one push runs at a time. pushDone clears the flag when the background run
-            // finishes.
-            if (delpush == null)
+            // finishes, and starts another run if a push was asked for meanwhile.
+            lock (lockNotification)
             {
-                delpush = new DelegateUtils.NoParameter(_pushNotifications);
-                delpush.BeginInvoke(pushDone, null);
+                if (delpush == null)
+                {
+                    delpush = new DelegateUtils.NoParameter(_pushNotifications);
+                    delpush.BeginInvoke(pushDone, null);
+                }
+                else
+                {
+                    pushAgain = true;
+                }
             }
         }
 
         private void pushDone(IAsyncResult ar)
         {
-           delpush = null;
+           try
+           {
+               delpush.EndInvoke(ar);
+           }
+           catch (Exception e)
+           {
+               Log4NetHelper.LogInstance.Error("pushing notifications of " + CallbackMethodName + ": " + e.Message, e);
+           }
+           lock (lockNotification)
+           {
+               delpush = null;
+               if (pushAgain)
+               {
+                   pushAgain = false;
+                   pushNotifications();
+               }
+           }
         }
 
         private void _pushNotifications()
