@@ -176,14 +176,18 @@ namespace ElveRix.callbacksubscriptions
                     foreach (KeyValuePair<string, T> pair in calls)
                     {
                         string clientID = pair.Key;
-                        if (internalQueue.ContainsKey(clientID))
+                        List<Message> queue;
+                        lock (lockNotification)
+                        {
+                            internalQueue.TryGetValue(clientID, out queue);
+                        }
+                        if (queue != null)
                         {
                             lock (pushLock)
                             {
-                                if (internalQueue.ContainsKey(clientID))
+                                if (queue != null)
                                 {
                                     repeat = true;
-                                    List<Message> queue = internalQueue[clientID];
                                     // This always handles queue[0] and removes it on success.
                                     // Because cnt grows while Count shrinks, only about half of a
                                     // queue is sent per pass, for example 2 of 4, and the rest
@@ -195,7 +199,7 @@ namespace ElveRix.callbacksubscriptions
                                         try
                                         {
                                             method.Invoke(pair.Value, message.Data);
-                                            lock (queue) {
+                                            lock (lockNotification) {
                                                 queue.RemoveAt(0); //notification has been sucessfully processed...
                                             }
                                         }
