@@ -235,7 +235,7 @@ namespace ElveRix
 
                                 info = new StatusInformation(Logging.StatusInformation.StatusInformationType.Info);
                                 Trace.TraceInformation(message, this, info);
-                                Log4NetHelper.LogInstance.Debug("Subscriptions received.");
+                                Log4NetHelper.LogInstance.Debug(message);
 
                                 // Set only after a pass completes, so the work area check repeats
                                 // on every pass until then.
@@ -280,7 +280,7 @@ namespace ElveRix
                 }
                 catch (Exception promptEx)
                 {
-                    Log4NetHelper.LogInstance.Error("Error notifying user of error", ex);
+                    Log4NetHelper.LogInstance.Error("Error notifying user of error", promptEx);
                     Trace.TraceError("Error notifying user of error", promptEx, this);
                 }
 
