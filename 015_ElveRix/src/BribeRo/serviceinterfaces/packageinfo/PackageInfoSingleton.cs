@@ -146,7 +146,10 @@ namespace BribeRo.serviceinterfaces.packageinfo
         {
             try
             {
-                return missingInformations[sessionID];
+                lock (missingInformations)
+                {
+                    return missingInformations[sessionID];
+                }
             }
             catch (Exception ex)
             {
@@ -167,7 +170,10 @@ namespace BribeRo.serviceinterfaces.packageinfo
 
         private void setMissingInformation(int sessionID, byte[] info)
         {
-            missingInformations[sessionID] = info;
+            lock (missingInformations)
+            {
+                missingInformations[sessionID] = info;
+            }
         }
 
         /// <summary>
