@@ -201,11 +201,11 @@ namespace ElveRix.packageProcess
                             if (sessionID.Equals(getLastSessionID()))
                             {
                                 SynchronizeEasyLanguage(sessionID, version);
+                                // modify the status	
+                                ItemSingleton.Instance.UpdateStatus(version, VersionStatus.Ready);
+                                Trace.TraceInformation("DOWNLOADED ALREADY: " + version.Name + " ->STATUS: " + version.StatusValue.ToString());
                             }
                             needToDownload = false;
-                            // modify the status	
-                            ItemSingleton.Instance.UpdateStatus(version, VersionStatus.Ready);
-                            Trace.TraceInformation("DOWNLOADED ALREADY: " + version.Name + " ->STATUS: " + version.StatusValue.ToString());
                         }
                     }
                 }
