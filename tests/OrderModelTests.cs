@@ -65,6 +65,12 @@ namespace Tests
         }
 
         [Fact]
+        public void AnOrderComesWithItsLeg()
+        {
+            Assert.NotNull(new Order().OrderLeg);
+        }
+
+        [Fact]
         public void ResetClearsTheIfTouchPriceThatAnIfTouchRelativePriceAddsTo()
         {
             var order = new Order();
