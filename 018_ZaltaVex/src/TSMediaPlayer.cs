@@ -34,16 +34,16 @@ namespace ZaltaVex
 		private bool dragStarted;
 
 		public delegate void CloseMediaPlayerHandler();
-		private CloseMediaPlayerHandler d;
+		private CloseMediaPlayerHandler closeMediaPlayer;
 		public event CloseMediaPlayerHandler CloseMediaPlayer
 		{
 		   add
 		   {
-			   d += value;  
+			   closeMediaPlayer += value;  
 		   }
 		   remove
 		   {
-			  d -= value;  
+			  closeMediaPlayer -= value;  
 		   }
 		}
 		public TSMediaPlayer()
@@ -171,9 +171,9 @@ namespace ZaltaVex
 		private void Close_Button_Click(object sender, RoutedEventArgs e)
 		{
 			// Post event to go back to home screen.
-			if (d != null)
+			if (closeMediaPlayer != null)
 			{
-				d();
+				closeMediaPlayer();
 			}
 		}
 		
