@@ -28,10 +28,10 @@ namespace ZaltaVex
         {
         
             // The key contains a space and must match the x:Key in StartControl.xaml exactly.
-            Storyboard clockArms = (Storyboard)FindResource("move out");
-            if (clockArms != null)
+            Storyboard moveOut = (Storyboard)FindResource("move out");
+            if (moveOut != null)
             {
-                this.gettingStartedMain.StoryboardMoveOut = clockArms;
+                this.gettingStartedMain.StoryboardMoveOut = moveOut;
             }
            
         }
