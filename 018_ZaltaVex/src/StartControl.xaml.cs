@@ -59,15 +59,15 @@ namespace ZaltaVex
 
         public void OnShowWelcomeVideoHandler()
         {
-            Uri newMediaSourceBam = new Uri("mms://203.0.113.51/FTU_Step1");
+            Uri welcomeVideoUri = new Uri("mms://203.0.113.51/FTU_Step1");
              // Uri compares by value, so the source is replaced only when it differs; reopening
              // the welcome video does not reload it.
-             if (this.Screen.mediaElementContent.Source == null || this.Screen.mediaElementContent.Source != newMediaSourceBam)
+             if (this.Screen.mediaElementContent.Source == null || this.Screen.mediaElementContent.Source != welcomeVideoUri)
                     {
                         try
                         {
 
-                            this.Screen.UpdateMediaSource(newMediaSourceBam);
+                            this.Screen.UpdateMediaSource(welcomeVideoUri);
 
                         }
                         catch (Exception ex)
@@ -91,13 +91,13 @@ namespace ZaltaVex
         /// </summary>
         public void OnShowPlatformTourVideoHandler()
         {
-            Uri newMediaSourceBam = new Uri("mms://203.0.113.51/FTU_Step2");
-            if (this.Screen.mediaElementContent.Source == null || this.Screen.mediaElementContent.Source != newMediaSourceBam)
+            Uri platformTourVideoUri = new Uri("mms://203.0.113.51/FTU_Step2");
+            if (this.Screen.mediaElementContent.Source == null || this.Screen.mediaElementContent.Source != platformTourVideoUri)
             {
                 try
                 {
 
-                    this.Screen.UpdateMediaSource(newMediaSourceBam);
+                    this.Screen.UpdateMediaSource(platformTourVideoUri);
 
                 }
                 catch (Exception ex)
@@ -249,9 +249,9 @@ namespace ZaltaVex
         private void whatsnew_Click(object sender, MouseButtonEventArgs e)
         {
 
-            Uri newMediaSourceBam = new Uri("https://www.vendor.example/support/whats_new");
+            Uri whatsNewUri = new Uri("https://www.vendor.example/support/whats_new");
 
-            Process.Start(new ProcessStartInfo(newMediaSourceBam.ToString()));
+            Process.Start(new ProcessStartInfo(whatsNewUri.ToString()));
         }
 
         #endregion
