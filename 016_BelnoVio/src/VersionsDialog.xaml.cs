@@ -183,13 +183,13 @@ namespace BelnoVio
 
         private void versionsHelp_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            // get glyph for expand storyboard
-            Storyboard onExpandGlyph;
+            // get the help overlay's show storyboard
+            Storyboard onShowMySubHelp;
             // FindResource throws if the key is missing; the storyboard is started only after the
             // overlay is made visible.
-            onExpandGlyph = helpControl.FindResource("OnShowMySubHelp") as Storyboard;
+            onShowMySubHelp = helpControl.FindResource("OnShowMySubHelp") as Storyboard;
             helpControl.Visibility = System.Windows.Visibility.Visible;
-            onExpandGlyph.Begin();
+            onShowMySubHelp.Begin();
         }
         #endregion
     }
