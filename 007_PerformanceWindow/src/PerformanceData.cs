@@ -130,7 +130,7 @@ namespace PerformanceWindow
         /// Adopts the desktop name from the report, then creates the workspace on first sight and
         /// passes the report down to it.
         /// </summary>
-        public void BuidObjectModel(ATPerformanceItem atItem)
+        public void BuildObjectModel(ATPerformanceItem atItem)
         {
             Name = atItem.Desktop;
             WorkspacePerformanceItem item = FindWorkspace(atItem.Workspace);
@@ -139,7 +139,7 @@ namespace PerformanceWindow
                 item = new WorkspacePerformanceItem(atItem.Workspace, atItem.Desktop);
                 _workspaces.Add(item);
             }
-            item.BuidObjectModel(atItem);
+            item.BuildObjectModel(atItem);
         }
 
         /// <summary>
@@ -786,7 +786,7 @@ namespace PerformanceWindow
                     item = new DesktopPerformanceItem(report.Desktop);
                     _desktops.Add(item);
                 }
-                item.BuidObjectModel(report);
+                item.BuildObjectModel(report);
            }
             foreach (DesktopPerformanceItem desktop in _desktops)
             {

@@ -123,7 +123,7 @@ namespace PerformanceWindow
 		/// <summary>
 		/// Builds the object model
 		/// </summary>
-		public void BuidObjectModel(ATPerformanceItem atItem)
+		public void BuildObjectModel(ATPerformanceItem atItem)
 		{
 			Name = atItem.Workspace;
 			// Apps are matched by identifier, not by name, so two apps with the same name but
