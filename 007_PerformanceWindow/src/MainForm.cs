@@ -43,8 +43,8 @@ namespace PerformanceWindow
             // Most detailed view by default.
             _viewLevel = ViewLevel.Desktop;
 
-            DisplayLevel networkLevel = new DisplayLevel(ViewLevel.Desktop);
-            levels.Add(networkLevel);
+            DisplayLevel desktopLevel = new DisplayLevel(ViewLevel.Desktop);
+            levels.Add(desktopLevel);
             
             DisplayLevel workspaceLevel = new DisplayLevel(ViewLevel.Workspace);
             levels.Add(workspaceLevel);
