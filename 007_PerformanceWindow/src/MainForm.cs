@@ -111,11 +111,11 @@ namespace PerformanceWindow
             // Time values are expressed in microseconds; a tick is 10e-7 s.
             cTotalExecTime.AspectToStringConverter = delegate(object x)
             {
-                long milliSec = (long)x;
+                long microSec = (long)x;
                 // One tick is 100 ns, so one microsecond is 10 ticks. For example, 3,723,004,000
                 // becomes 37,230,040,000 ticks, which is 1 h 2 min 3 s 4 ms and shows as
                 // "1:2:3:4". The parts are not zero-padded.
-                TimeSpan timeSpan = new TimeSpan(milliSec * 10); // Microseconds to ticks.
+                TimeSpan timeSpan = new TimeSpan(microSec * 10); // Microseconds to ticks.
                 return String.Format("{0}:{1}:{2}:{3}", timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds);
             };
 
