@@ -164,9 +164,7 @@ namespace QuadaRo.Patching
             {
                 serviceResult = null;
 
-                string exMessage = ex.Message;
-                
-                System.Diagnostics.Debug.WriteLine("Patching Service Communication Exception:" + exMessage);
+                System.Diagnostics.Debug.WriteLine("Patching Service Communication Exception:" + ex.Message);
             }
 
             Version serviceVersion = null;
