@@ -10,12 +10,12 @@ public struct CZentaVexWnd
 
 public static unsafe class Module1
 {
-    public static void vs(void* destination, void* source)
+    public static void CopySlot(void* destination, void* source)
     {
         *(int*)destination = *(int*)source;
     }
 
-    public static void vt(void* slot)
+    public static void ClearSlot(void* slot)
     {
         *(int*)slot = 0;
     }

@@ -18,13 +18,13 @@ namespace ATL
 		[SpecialName]
 		public static unsafe void AssignFrom(ValueSlot* p, ValueSlot* t)
 		{
-			Module1.vs(p, t);
+			Module1.CopySlot(p, t);
 		}
 
 		[SpecialName]
 		public static unsafe void Reset(ValueSlot* p)
 		{
-			Module1.vt(p);
+			Module1.ClearSlot(p);
 		}
 	}
 }
