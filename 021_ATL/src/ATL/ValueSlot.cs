@@ -16,15 +16,15 @@ namespace ATL
 	{
 
 		[SpecialName]
-		public static unsafe void AssignFrom(ValueSlot* p, ValueSlot* t)
+		public static unsafe void AssignFrom(ValueSlot* slot, ValueSlot* source)
 		{
-			Module1.CopySlot(p, t);
+			Module1.CopySlot(slot, source);
 		}
 
 		[SpecialName]
-		public static unsafe void Reset(ValueSlot* p)
+		public static unsafe void Reset(ValueSlot* slot)
 		{
-			Module1.ClearSlot(p);
+			Module1.ClearSlot(slot);
 		}
 	}
 }
