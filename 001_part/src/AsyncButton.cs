@@ -7,7 +7,7 @@ public partial class AsyncButton : Button {
     /// </summary>
     public AsyncButton()
     {
-        this.Click += new System.EventHandler(button1_Click_1);
+        this.Click += new System.EventHandler(AsyncButton_Click);
     }
     public uint GetELHandle()
     {

@@ -4,11 +4,11 @@ using System.Windows.Forms;
 
 public partial class AsyncCheckBox : CheckBox {
     /// <summary>
-    /// Partial class; button1_Click_1 is defined in another part of this class.
+    /// Partial class; AsyncCheckBox_Click is defined in another part of this class.
     /// </summary>
     public AsyncCheckBox()
     {
-        this.Click += new System.EventHandler(button1_Click_1);
+        this.Click += new System.EventHandler(AsyncCheckBox_Click);
     }
 
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]

@@ -3,11 +3,11 @@ using System.Windows.Forms;
 
 public partial class AsyncComboBox : ComboBox {
     /// <summary>
-    /// Partial class; comboBox1_SelectedIndexChanged is defined in another part of this class.
+    /// Partial class; AsyncComboBox_SelectedIndexChanged is defined in another part of this class.
     /// </summary>
     public AsyncComboBox()
     {
-        this.SelectedIndexChanged += new System.EventHandler(comboBox1_SelectedIndexChanged);
+        this.SelectedIndexChanged += new System.EventHandler(AsyncComboBox_SelectedIndexChanged);
     }
 
     delegate void AddItemDelegate(String value);

@@ -14,7 +14,7 @@ public partial class AsyncListView : ListView
         _maxNumberOfRows = 10000;
         // Subscribed once per instance, so every selection change reaches the handler for the life
         // of the control.
-        this.SelectedIndexChanged += new  EventHandler(listView1_SelectedIndexChanged);
+        this.SelectedIndexChanged += new  EventHandler(AsyncListView_SelectedIndexChanged);
     }
 
     public void AddColumns(ColumnHeader col1, ColumnHeader col2, ColumnHeader col3, ColumnHeader col4, ColumnHeader col5)

@@ -8,7 +8,7 @@ public partial class AsyncNumericUpDown : NumericUpDown
     /// </summary>
     public AsyncNumericUpDown()
     {
-        this.ValueChanged += new EventHandler(this.numericUpDown1_ValueChanged);
+        this.ValueChanged += new EventHandler(this.AsyncNumericUpDown_ValueChanged);
     }   
 
     /// <summary>

@@ -8,7 +8,7 @@ using ElForms = elsystem.windows.forms;
 
 public partial class AsyncButton
 {
-    unsafe void button1_Click_1(Object sender, EventArgs e)
+    unsafe void AsyncButton_Click(Object sender, EventArgs e)
     {
         if (_elHandle != 0)
         {
@@ -19,7 +19,7 @@ public partial class AsyncButton
 
 public partial class AsyncCheckBox
 {
-    unsafe void button1_Click_1(Object sender, EventArgs e)
+    unsafe void AsyncCheckBox_Click(Object sender, EventArgs e)
     {
         if (_elHandle != 0)
         {
@@ -30,7 +30,7 @@ public partial class AsyncCheckBox
 
 public partial class AsyncRadioButton
 {
-    unsafe void button1_Click_1(Object sender, EventArgs e)
+    unsafe void AsyncRadioButton_Click(Object sender, EventArgs e)
     {
         if (_elHandle != 0)
         {
@@ -52,7 +52,7 @@ public partial class AsyncLinkLabel
 
 public partial class AsyncComboBox
 {
-    unsafe void comboBox1_SelectedIndexChanged(Object sender, EventArgs e)
+    unsafe void AsyncComboBox_SelectedIndexChanged(Object sender, EventArgs e)
     {
         if (_elHandle != 0)
         {
@@ -63,7 +63,7 @@ public partial class AsyncComboBox
 
 public partial class AsyncListView
 {
-    unsafe void listView1_SelectedIndexChanged(Object sender, EventArgs e)
+    unsafe void AsyncListView_SelectedIndexChanged(Object sender, EventArgs e)
     {
         if (_elHandle != 0)
         {
@@ -74,7 +74,7 @@ public partial class AsyncListView
 
 public partial class AsyncNumericUpDown
 {
-    unsafe void numericUpDown1_ValueChanged(Object sender, EventArgs e)
+    unsafe void AsyncNumericUpDown_ValueChanged(Object sender, EventArgs e)
     {
         if (_elHandle != 0)
         {

@@ -9,7 +9,7 @@ public partial class AsyncRadioButton : RadioButton
     /// </summary>
     public AsyncRadioButton()
     {
-        this.Click += new EventHandler(button1_Click_1);
+        this.Click += new EventHandler(AsyncRadioButton_Click);
     }   
 
     /// <summary>
