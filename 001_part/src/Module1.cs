@@ -1269,12 +1269,12 @@ internal unsafe partial class Module1
         return *(int*)((byte*)color + 28) >> 16 & 255;
     }
 
-    internal static void AddRefColor(ElColor* color)
+    internal static void ResetColor(ElColor* color)
     {
         ResetObject((ElObject*)color);
     }
 
-    internal static void ReleaseColorRef(ElColor* color)
+    internal static void AddRefColor(ElColor* color)
     {
         AddRefObject((ElObject*)color);
     }
