@@ -313,7 +313,7 @@ internal unsafe partial class Module1
         ResetControlState((Control*)button);
     }
 
-    internal static void ReleaseButtonState(Button* button)
+    internal static void ReleaseButtonControl(Button* button)
     {
         ReleaseControl((Control*)button);
     }
