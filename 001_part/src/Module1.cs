@@ -1360,7 +1360,7 @@ internal unsafe partial class Module1
     /// Unlike GetControlBackColor, this does not check that the allocated color is non-null before
     /// SetColorValue.
     /// </summary>
-    internal static int GetLinkColor2(LinkLabel* linkLabel, ElColor** ppRetVal)
+    internal static int GetLinkColor(LinkLabel* linkLabel, ElColor** ppRetVal)
     {
         int argb = ((AsyncLinkLabel)GlobalHandle.ToObject(GetControlHandle((Control*)linkLabel))).GetLinkColor();
         AllocateColor(ppRetVal);
@@ -1368,7 +1368,7 @@ internal unsafe partial class Module1
         return 1;
     }
 
-    internal static int GetVisitedLinkColor2(LinkLabel* linkLabel, ElColor** ppRetVal)
+    internal static int GetVisitedLinkColor(LinkLabel* linkLabel, ElColor** ppRetVal)
     {
         int argb = ((AsyncLinkLabel)GlobalHandle.ToObject(GetControlHandle((Control*)linkLabel))).GetVisitedLinkColor();
         AllocateColor(ppRetVal);
