@@ -109,20 +109,20 @@ public partial class AsyncListView : ListView
     /// <summary>
     /// Adds one column per string, in list order. An empty list adds nothing.
     /// </summary>
-    public void AddColumns(List<string> Items)
+    public void AddColumns(List<string> columns)
     {
         if (this.InvokeRequired)
         {
             AddColumnsListDelegate d = new AddColumnsListDelegate(AddColumns);
             // The list is passed by reference. Changes the caller makes before the interface
             // thread runs this are seen by the loop.
-            Object[] parameters = new[] { Items };
+            Object[] parameters = new[] { columns };
 
             this.BeginInvoke(d, parameters);
         }
         else
         {
-            foreach (string item in Items)
+            foreach (string item in columns)
             {
                 this.Columns.Add(item);
             }
@@ -231,7 +231,7 @@ public partial class AsyncListView : ListView
     /// Rows from other threads use Invoke, not BeginInvoke, so that the caller can get the created
     /// item back. The caller blocks until the interface thread has added it.
     /// </summary>
-    public ListViewItem AddRow(List<string> Items)
+    public ListViewItem AddRow(List<string> cells)
     {
         int i;
         ListViewItem row = null;
@@ -239,7 +239,7 @@ public partial class AsyncListView : ListView
         if (this.InvokeRequired)
         {
             AddRowListDelegate d = new AddRowListDelegate(AddRow);
-            Object[] parameters = new[] { Items };
+            Object[] parameters = new[] { cells };
 
             row = (ListViewItem)this.Invoke(d, parameters);
 
@@ -247,18 +247,18 @@ public partial class AsyncListView : ListView
         }
         else
         {
-            // Trimming happens even when Items is empty and no row is added.
+            // Trimming happens even when cells is empty and no row is added.
             CheckNumberOfRows();
 
-            int itemsCount = Items.Count;
+            int itemsCount = cells.Count;
             // An empty list creates no row and returns null. The first string becomes the item
             // text and the rest become sub-items.
             if (itemsCount > 0)
             {
-                row = this.Items.Add(Items[0]);
+                row = this.Items.Add(cells[0]);
 
                 for (i = 1; i < itemsCount; i++)
-                    row.SubItems.Add(Items[i]);
+                    row.SubItems.Add(cells[i]);
             }
 
             return row;            
@@ -656,7 +656,7 @@ public partial class AsyncListView : ListView
     private delegate void AddColumns3Delegate(ColumnHeader col1, ColumnHeader col2, ColumnHeader col3);
     private delegate void AddColumns4Delegate(ColumnHeader col1, ColumnHeader col2, ColumnHeader col3, ColumnHeader col4);
     private delegate void AddColumns5Delegate(ColumnHeader col1, ColumnHeader col2, ColumnHeader col3, ColumnHeader col4, ColumnHeader col5);
-    private delegate void AddColumnsListDelegate(List<string> Items);
+    private delegate void AddColumnsListDelegate(List<string> columns);
     private delegate void AddColumnsString1Delegate(string col1);
     private delegate void AddColumnsString2Delegate(string col1, string col2);
     private delegate void AddColumnsString3Delegate(string col1, string col2, string col3);
@@ -668,7 +668,7 @@ public partial class AsyncListView : ListView
     private delegate ListViewItem AddRow4Delegate(string col1, string col2, string col3, string col4);
     private delegate ListViewItem AddRow5Delegate(string col1, string col2, string col3, string col4, string col5);
     private delegate bool AddRowDelegate(ListViewItem Row);
-    private delegate ListViewItem AddRowListDelegate(List<string>  Items);
+    private delegate ListViewItem AddRowListDelegate(List<string>  cells);
     private delegate void AddSubItemDelegate(ListViewItem Row, String col);
     private delegate void ClearDelegate();
     private delegate int ColumnsCountDelegate();
