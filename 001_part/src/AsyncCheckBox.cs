@@ -44,7 +44,7 @@ public partial class AsyncCheckBox : CheckBox {
             SetCheckedDelegate del = new SetCheckedDelegate(this.SetChecked);
             object[] args;
             args = new Object[1];
-            args[0] = (Object)value;
+            args[0] = value;
             // BeginInvoke does not wait; a GetChecked right after may still see the old state.
             this.BeginInvoke(del, args);
         }

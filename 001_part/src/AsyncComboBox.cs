@@ -18,13 +18,13 @@ public partial class AsyncComboBox : ComboBox {
             AddItemDelegate del = new AddItemDelegate(this.AddItem);
             object[] args;
             args = new Object[1];
-            args[0] = (Object)value;
+            args[0] = value;
             // Invoke waits, so the item is present when AddItem returns.
             this.Invoke(del, args);
         }
         else
         {
-            this.Items.Add((Object)value);
+            this.Items.Add(value);
         }
     }
 
@@ -36,7 +36,7 @@ public partial class AsyncComboBox : ComboBox {
             RemoveItemDelegate del = new RemoveItemDelegate(this.RemoveItem);
             object[] args;
             args = new Object[1];
-            args[0] = (Object)index;
+            args[0] = index;
             this.Invoke(del, args);
         }
         else
@@ -75,7 +75,7 @@ public partial class AsyncComboBox : ComboBox {
             SetSelectedIndexDelegate del = new SetSelectedIndexDelegate(this.SetSelectedIndex);
             object[] args;
             args = new Object[1];
-            args[0] = (Object)index;
+            args[0] = index;
             this.Invoke(del, args);
         }
         else
@@ -153,7 +153,7 @@ public partial class AsyncComboBox : ComboBox {
             SetSortedDelegate del = new SetSortedDelegate(this.SetSorted);
             object[] args;
             args = new Object[1];
-            args[0] = (Object)value;
+            args[0] = value;
             this.Invoke(del, args);
         }
         else
@@ -177,7 +177,7 @@ public partial class AsyncComboBox : ComboBox {
             FindStringDelegate del = new FindStringDelegate(this.FindStringE);
             object[] args;
             args = new Object[1];
-            args[0] = (Object)value;
+            args[0] = value;
             result = (int)this.Invoke(del, args);
         }
         else
@@ -201,7 +201,7 @@ public partial class AsyncComboBox : ComboBox {
             FindStringExactDelegate del = new FindStringExactDelegate(this.FindStringExactE);
             object[] args;
             args = new Object[1];
-            args[0] = (Object)value;
+            args[0] = value;
             result = (int)this.Invoke(del, args);
         }
         else

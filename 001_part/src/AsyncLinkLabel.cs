@@ -42,7 +42,7 @@ public partial class AsyncLinkLabel : LinkLabel
         {
             // ToArgb packs alpha, red, green, blue into one int, for example opaque blue gives
             // 0xFF0000FF.
-            value = ((System.Drawing.Color)this.DisabledLinkColor).ToArgb();
+            value = this.DisabledLinkColor.ToArgb();
         }
         return value;
     }
@@ -68,7 +68,7 @@ public partial class AsyncLinkLabel : LinkLabel
         }
         else
         {
-            value = ((System.Drawing.Color)this.LinkColor).ToArgb();
+            value = this.LinkColor.ToArgb();
         }
 
         return value;
@@ -106,7 +106,7 @@ public partial class AsyncLinkLabel : LinkLabel
         }
         else
         {
-            value = ((System.Drawing.Color)this.VisitedLinkColor).ToArgb();
+            value = this.VisitedLinkColor.ToArgb();
         }
         return value;
     }
