@@ -457,8 +457,6 @@ public partial class AsyncListView : ListView
     /// </summary>
     public int RowsCount()
     {
-        int i = 0;
-
         if (this.InvokeRequired)
         {
             RowsCountDelegate d = new RowsCountDelegate(RowsCount);
@@ -466,8 +464,7 @@ public partial class AsyncListView : ListView
             // The delegate takes no arguments, so no parameter array is passed.
             IAsyncResult res = this.BeginInvoke(d);
 
-            i = (int)this.EndInvoke(res);
-            return i;
+            return (int)this.EndInvoke(res);
         }
 
         return Items.Count;
@@ -475,16 +472,13 @@ public partial class AsyncListView : ListView
 
     public int ColumnsCount()
     {
-        int i = 0;
-
         if (this.InvokeRequired)
         {
             ColumnsCountDelegate d = new ColumnsCountDelegate(ColumnsCount);
 
             IAsyncResult res = this.BeginInvoke(d);
 
-            i = (int)this.EndInvoke(res);
-            return i;
+            return (int)this.EndInvoke(res);
         }
 
 
@@ -583,14 +577,11 @@ public partial class AsyncListView : ListView
 
     public bool GetFullRowSelect()
     {
-        bool val;
         if (this.InvokeRequired)
         {
             GetFullRowSelectDelegate d = new GetFullRowSelectDelegate(GetFullRowSelect);
 
-            val = (bool)this.Invoke(d);
-
-            return val;
+            return (bool)this.Invoke(d);
         }
 
         return FullRowSelect;

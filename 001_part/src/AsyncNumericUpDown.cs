@@ -21,8 +21,7 @@ public partial class AsyncNumericUpDown : NumericUpDown
         {
             GetValueDelegate d = new GetValueDelegate(GetValue);
 
-            var value =  (double)this.Invoke(d);
-            return value;
+            return (double)this.Invoke(d);
         }
         else
             return (double)Value;
@@ -45,9 +44,7 @@ public partial class AsyncNumericUpDown : NumericUpDown
         {
             // Converting double to decimal throws OverflowException for NaN, infinity, or a
             // magnitude beyond the decimal range.
-            decimal v = (decimal)value;
-
-            Value = v;
+            Value = (decimal)value;
         }
     }    
 
@@ -78,8 +75,7 @@ public partial class AsyncNumericUpDown : NumericUpDown
         }
         else
         {
-            decimal v = (decimal)value;
-            Maximum = v;
+            Maximum = (decimal)value;
         }
     }    
 
@@ -109,8 +105,7 @@ public partial class AsyncNumericUpDown : NumericUpDown
         }
         else
         {
-            decimal v = (decimal)value;
-            Minimum = v;
+            Minimum = (decimal)value;
         }
     }    
 
@@ -167,8 +162,7 @@ public partial class AsyncNumericUpDown : NumericUpDown
         }
         else
         {
-            decimal v = (decimal)value;
-            Increment = v;
+            Increment = (decimal)value;
         }
     }        
 
