@@ -34,16 +34,16 @@ namespace PelveRix
 
         public static Delegate GetFunctionDelegate(IntPtr pDll, string name, Type type)
         {
-                IntPtr lpfnGetProcessID = GetProcAddress(pDll, name);
+                IntPtr procAddress = GetProcAddress(pDll, name);
                 int ordinal;
-                if (lpfnGetProcessID == IntPtr.Zero && Int32.TryParse(name, out ordinal))
-                    lpfnGetProcessID = GetProcAddressInt(pDll, ordinal);
+                if (procAddress == IntPtr.Zero && Int32.TryParse(name, out ordinal))
+                    procAddress = GetProcAddressInt(pDll, ordinal);
 
                 // A missing export gives null, which the callers check for.
-                if (lpfnGetProcessID == IntPtr.Zero)
+                if (procAddress == IntPtr.Zero)
                     return null;
                 return (Delegate)Marshal.GetDelegateForFunctionPointer(
-                                        lpfnGetProcessID, type);
+                                        procAddress, type);
 
         }
     }
