@@ -40,7 +40,7 @@ namespace PelveRix
             get
             {
                 // True from Delay until the timer fires or Reset runs.
-                return Convert.ToBoolean(timerForDelayedEvent != null);
+                return timerForDelayedEvent != null;
             }
         }
 

@@ -42,7 +42,7 @@ namespace PelveRix
                 // A missing export gives null, which the callers check for.
                 if (procAddress == IntPtr.Zero)
                     return null;
-                return (Delegate)Marshal.GetDelegateForFunctionPointer(
+                return Marshal.GetDelegateForFunctionPointer(
                                         procAddress, type);
 
         }

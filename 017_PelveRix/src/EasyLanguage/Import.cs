@@ -303,7 +303,7 @@ namespace PelveRix.EasyLanguage
             // For non-step hints the native text is kept as the message. For steps it is replaced
             // below, for example "Importing Strategy : 3 ".
             impResult.Message = atTypeOrMessage;
-            if ((int)impResult.executionStatus == (int)importExecHints.importStart)
+            if (impResult.executionStatus == importExecHints.importStart)
             {
                 impResult.items.Clear();
             }
