@@ -98,7 +98,7 @@ namespace PelveRix.EasyLanguage
             {
                 // The size passed must not exceed the builder's capacity or the native call can
                 // write past the buffer.
-                getELVersionExFunc(elVersionEx, 256);
+                getELVersionExFunc(elVersionEx, size);
             }
 
             NativeMethods.FreeLibrary(hDll);
