@@ -717,16 +717,16 @@ namespace PelveRix
    string strKey =  registryRootKey + activeConfiguration + "\\Chart Analysis\\ChartOptions";
 
    // Ensure RK is not null (key exists), create it if it does not.
-   RegistryKey SNProcessServerRK = rk.OpenSubKey(strKey, true);
-   if (SNProcessServerRK == null)
+   RegistryKey chartOptionsRK = rk.OpenSubKey(strKey, true);
+   if (chartOptionsRK == null)
    {
     rk.CreateSubKey(strKey).Close();
-    SNProcessServerRK = rk.OpenSubKey(strKey, true);
+    chartOptionsRK = rk.OpenSubKey(strKey, true);
    }
 
    int linkValue = (value == true) ? 1 : 0;
-   SNProcessServerRK.SetValue("LinkRange", linkValue);
-   SNProcessServerRK.Close();
+   chartOptionsRK.SetValue("LinkRange", linkValue);
+   chartOptionsRK.Close();
   }
 
   public static void DisablePlatformPopups()
@@ -779,15 +779,15 @@ namespace PelveRix
         string keyname = GetRegistryRootKey();
         keyname = keyname + activeConfiguration + "\\Platform\\Updates";
 
-        RegistryKey SNProcessServerRK = rk.OpenSubKey(keyname, true);
+        RegistryKey updatesRK = rk.OpenSubKey(keyname, true);
         // if SNVersionLastRun has changed we want to update global files
-        if (SNProcessServerRK != null)
+        if (updatesRK != null)
         {
             try
             {
                 // A missing value or a value that is not a DWORD throws in the cast and is treated
                 // as changed. When the key itself is absent, the result is also true.
-                int SNLastRun = (int)SNProcessServerRK.GetValue("SNVersionLastRun");
+                int SNLastRun = (int)updatesRK.GetValue("SNVersionLastRun");
                 retVal = (SNLastRun != SNCurrentVersion);
             }
             catch (Exception e)
@@ -837,13 +837,13 @@ namespace PelveRix
         string keyname = GetRegistryRootKey();
         keyname = keyname + activeConfiguration + "\\Platform\\Updates";
 
-        RegistryKey SNProcessServerRK = rk.OpenSubKey(keyname, true);
+        RegistryKey updatesRK = rk.OpenSubKey(keyname, true);
         // The last-run value is written only when the Updates key already exists. It is never
         // created here, so HasSNVersionChanged keeps returning true until some other code creates
         // that key.
-        if (SNProcessServerRK != null)
+        if (updatesRK != null)
         {
-            SNProcessServerRK.SetValue("SNVersionLastRun", SNCurrentVersion);
+            updatesRK.SetValue("SNVersionLastRun", SNCurrentVersion);
         }
     }
 
@@ -872,20 +872,20 @@ namespace PelveRix
             string keyname = GetRegistryRootKey();
             keyname = keyname + activeConfiguration + "\\Platform\\Diagnostics";
 
-            RegistryKey SNProcessServerRK = rk.OpenSubKey(keyname, true);
-            if (SNProcessServerRK != null)
+            RegistryKey diagnosticsRK = rk.OpenSubKey(keyname, true);
+            if (diagnosticsRK != null)
             {
                 try
                 {
                     int iEnableCaching = 0;
 
-                    object obj = SNProcessServerRK.GetValue("EnableCachedInfo");
+                    object obj = diagnosticsRK.GetValue("EnableCachedInfo");
 
                     // An absent or blank value leaves caching off. A value that cannot be
                     // converted throws and is also reported as disabled.
                     if (obj != null && !string.IsNullOrEmpty(obj.ToString().Trim()))
                     {
-                        iEnableCaching = Convert.ToInt32(SNProcessServerRK.GetValue("EnableCachedInfo"));
+                        iEnableCaching = Convert.ToInt32(diagnosticsRK.GetValue("EnableCachedInfo"));
                     }
 
                     // Caching is enabled only by a positive number. Zero and negative values both
