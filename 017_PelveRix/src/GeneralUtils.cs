@@ -93,7 +93,7 @@ namespace PelveRix
     public static void TSGetFullProductVersion(out StringBuilder productVersion, int size)
     {
         TSGetFullProductVersionDelegate tsGetFullVersionProd = null;
-        IntPtr hsndll = IntPtr.Zero;
+        IntPtr hDll = IntPtr.Zero;
         productVersion = new StringBuilder(size);
 
         string dllFileName = Path.Combine(GetInstallDirectory(), @"Program");
@@ -101,10 +101,10 @@ namespace PelveRix
 
         // The library is loaded from the active install's Program folder and freed again after
         // this single call. The delegate must not be kept beyond FreeLibrary.
-        hsndll = NativeMethods.LoadLibrary(dllFileName);
+        hDll = NativeMethods.LoadLibrary(dllFileName);
 
         // Function name mangling - the export needs the initial "_"
-        tsGetFullVersionProd = (TSGetFullProductVersionDelegate)NativeMethods.GetFunctionDelegate(hsndll, "_TSGetFullProductVersion@8",
+        tsGetFullVersionProd = (TSGetFullProductVersionDelegate)NativeMethods.GetFunctionDelegate(hDll, "_TSGetFullProductVersion@8",
                                                      typeof(TSGetFullProductVersionDelegate));
 
         // If the export is not found, the buffer is left empty and the method returns without
@@ -112,7 +112,7 @@ namespace PelveRix
         if (tsGetFullVersionProd != null)
             tsGetFullVersionProd(productVersion, size);
 
-        NativeMethods.FreeLibrary(hsndll);
+        NativeMethods.FreeLibrary(hDll);
     }
 
     public static string GetActiveConfigurationFull()
@@ -359,12 +359,12 @@ namespace PelveRix
   public static void WaitToLoad(string fileName, int milliseconds)
   {
    DateTime start = System.DateTime.Now;
-   TimeSpan totalPerInitiallyTime = new System.TimeSpan(0);
+   TimeSpan elapsed = new System.TimeSpan(0);
    Trace.TraceInformation( "Waiting for: " + fileName, "GeneralUtils.WaitToLoad");
    while(true)
    {
     try {
-     totalPerInitiallyTime = System.DateTime.Now.Subtract(start);
+     elapsed = System.DateTime.Now.Subtract(start);
      // Opening with FileShare.None succeeds only once no other process holds the file, and that is
      // what is taken as "loaded". A missing file fails at once, while a file that is still locked
      // is retried every second.
@@ -382,7 +382,7 @@ namespace PelveRix
      // The elapsed time is measured before each attempt, so the last wait can run past the limit
      // by up to one sleep interval. For example, with a limit of 5000 ms the method throws at the
      // first failure observed after about 5 to 6 seconds.
-     if (totalPerInitiallyTime.TotalMilliseconds > milliseconds)
+     if (elapsed.TotalMilliseconds > milliseconds)
       throw new CriticalException("File not loaded: " + fileName, e);
      System.Threading.Thread.Sleep(1000);
     }
