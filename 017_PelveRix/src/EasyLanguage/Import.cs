@@ -172,15 +172,15 @@ namespace PelveRix.EasyLanguage
                         // method.
                         StrategyAdopterMode(true);
 
-                        ImportELFile callMe = GetDelegate<ImportELFile>("InstallTransferEx");
+                        ImportELFile importELFile = GetDelegate<ImportELFile>("InstallTransferEx");
                         // The delegate is held in a local only while the native call runs. If the
                         // native side kept the pointer after returning, this object could already
                         // be collected.
-                        CallBackImport Importer = new CallBackImport(ImportCallbackFunction);
+                        CallBackImport importCallback = new CallBackImport(ImportCallbackFunction);
                         // Handle, app and window ids are 0, Step is 0 and doVerify is 1. A
                         // non-zero native return means success. Items arrive through
                         // ImportCallbackFunction during the call.
-                        retVal = Convert.ToBoolean(callMe(0, 0, 0, filePath, workarea, 0, 1, Importer));
+                        retVal = Convert.ToBoolean(importELFile(0, 0, 0, filePath, workarea, 0, 1, importCallback));
                     }
                     catch (Exception ex)
                     {
