@@ -33,7 +33,7 @@ namespace PelveRix
 
         public override void TraceEvent(TraceEventCache eventCache, string source, TraceEventType eventType, int id, string format, params object[] args)
         {
-            string source1 = eventType.ToString();
+            string logSource = eventType.ToString();
             string priority = "high";
             Exception exception = null;
             // Among string arguments, the first one in args becomes the source and any later one
@@ -49,7 +49,7 @@ namespace PelveRix
                     if (arg.GetType() == typeof(string))
                     {
                         if (arg == args[0])                        
-                            source1 = (string) arg;
+                            logSource = (string) arg;
                         else                        
                             priority = (string) arg;                        
                     }
@@ -65,14 +65,14 @@ namespace PelveRix
             switch (eventType)
             {
                 case TraceEventType.Warning:
-                    Manager.AddAsyncLogItem(Log.Item.Types.warning, source1, format, priority);
+                    Manager.AddAsyncLogItem(Log.Item.Types.warning, logSource, format, priority);
                     break;
                 case TraceEventType.Information:
-                    Manager.AddAsyncLogItem(Log.Item.Types.item, source1, format, priority);
+                    Manager.AddAsyncLogItem(Log.Item.Types.item, logSource, format, priority);
                     break;
                 case TraceEventType.Error:
                     if (exception == null)
-                        Manager.AddAsyncLogItem(Log.Item.Types.exception, source1, format, priority);
+                        Manager.AddAsyncLogItem(Log.Item.Types.exception, logSource, format, priority);
                     else
                         Manager.AddAsyncLogException(format, exception, Environment.StackTrace);
                     break;
