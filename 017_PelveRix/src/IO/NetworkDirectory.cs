@@ -74,14 +74,14 @@ namespace PelveRix.IO
 			{
 				foreach ( string file in System.IO.Directory.GetFiles( dir ) )
 				{
-					string[] oTmp = new string[2];
+					string[] fileEntry = new string[2];
 
 					//Because CabLib wants both absolute path, as well as relative path within the cab, we have to do some funky parsing of the full path to make this
 					//work correctly
-					oTmp[0] = file;		//Leaving full path here
-					oTmp [1] = System.IO.Path.GetFileName(System.IO.Path.GetDirectoryName(file)) + "\\" +System.IO.Path.GetFileName(file);       //Full relative path from where we currently are
+					fileEntry[0] = file;		//Leaving full path here
+					fileEntry [1] = System.IO.Path.GetFileName(System.IO.Path.GetDirectoryName(file)) + "\\" +System.IO.Path.GetFileName(file);       //Full relative path from where we currently are
 
-					oFiles.Add(oTmp);
+					oFiles.Add(fileEntry);
 				}
 			}
 
