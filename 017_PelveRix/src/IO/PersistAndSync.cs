@@ -205,12 +205,12 @@ namespace PelveRix.IO
         {
             // Synchronization is switched off during the load so the file events it causes are not
             // read back as outside changes.
-            Synchronizer temp = sync;
+            Synchronizer pausedSync = sync;
             UpdateSynchronization(null);
 
             PersistResult result = LoadFromPersistence();
 
-            UpdateSynchronization(temp);
+            UpdateSynchronization(pausedSync);
 
             switch (result)
             {
@@ -231,12 +231,12 @@ namespace PelveRix.IO
 
         public void Save()
         {
-            Synchronizer temp = sync;
+            Synchronizer pausedSync = sync;
             UpdateSynchronization(null);
 
             PersistResult result = SaveToPersistence();
 
-            UpdateSynchronization(temp);
+            UpdateSynchronization(pausedSync);
 
             switch (result)
             {
