@@ -55,18 +55,14 @@ namespace PelveRix.IO
         public override bool CanLoad
         {
             get { 
-                bool returnValue = false;
-                returnValue = (Path != null && File.Exists(Path));
-                return returnValue;
+                return (Path != null && File.Exists(Path));
             }
         }
 
         public override bool CanSave
         {
             get { 
-                bool returnValue = false;
-                returnValue = (Path!=null);
-                return returnValue;
+                return (Path!=null);
             }
         }
 

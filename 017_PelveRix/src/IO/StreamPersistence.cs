@@ -28,9 +28,7 @@ namespace PelveRix.IO
         {
             get
             {
-                bool returnValue = false;
-                returnValue = (Stream != null && (Stream.Length>0) );
-                return returnValue;
+                return (Stream != null && (Stream.Length>0) );
             }
         }
 
@@ -38,9 +36,7 @@ namespace PelveRix.IO
         {
             get
             {
-                bool returnValue = false;
-                returnValue = (Stream != null);
-                return returnValue;
+                return (Stream != null);
             }
         }
 
