@@ -494,9 +494,8 @@ namespace PelveRix
    // OpenOrCreate creates an empty file when none exists, and the result is then an empty array. A
    // single Read is assumed to fill the whole buffer.
    FileStream file_stream = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.Read);
-   long file_length = file_stream.Length;
 
-   byte[] file_array = new byte[file_length];
+   byte[] file_array = new byte[file_stream.Length];
 
    file_stream.Read(file_array, 0, file_array.Length);
    file_stream.Close();

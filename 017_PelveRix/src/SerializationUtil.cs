@@ -16,15 +16,13 @@ namespace PelveRix
         static private string UTF8ByteArrayToString(Byte[] characters)
         {
             UTF8Encoding encoding = new UTF8Encoding();
-            String constructedString = encoding.GetString(characters);
-            return (constructedString);
+            return encoding.GetString(characters);
         }
 
         static private Byte[] StringToUTF8ByteArray(String pXmlString)
         {
             UTF8Encoding encoding = new UTF8Encoding();
-            Byte[] byteArray = encoding.GetBytes(pXmlString);
-            return byteArray;
+            return encoding.GetBytes(pXmlString);
         }
 
         //
@@ -61,12 +59,10 @@ namespace PelveRix
                     if (attribute.Name != NAME && attribute.Name != TYPE && attribute.NamespaceURI != "http://www.w3.org/2000/xmlns/")
                         newRoot.SetAttributeNode((XmlAttribute)attribute.Clone());
                 
-                string innerXml = theOnlyRoot.InnerXml;
-                newRoot.InnerXml = innerXml;
+                newRoot.InnerXml = theOnlyRoot.InnerXml;
                 doc.RemoveChild(theOnlyRoot);
                 doc.AppendChild(newRoot);
-                XmlizedString = doc.InnerXml;
-                return XmlizedString;
+                return doc.InnerXml;
             }
             catch (Exception e)
             {
@@ -93,8 +89,7 @@ namespace PelveRix
                 foreach (XmlAttribute attribute in theOnlyRoot.Attributes)
                     if (attribute.Name != NAME && attribute.Name != TYPE)
                         newRoot.SetAttributeNode((XmlAttribute)attribute.Clone());
-                string innerXml = theOnlyRoot.InnerXml;
-                newRoot.InnerXml = innerXml;
+                newRoot.InnerXml = theOnlyRoot.InnerXml;
                 doc.RemoveChild(theOnlyRoot);
                 doc.AppendChild(newRoot);
                 pXmlizedString = doc.InnerXml;
@@ -103,8 +98,7 @@ namespace PelveRix
                 XmlSerializer xs = new XmlSerializer(pObject.GetType());
                 MemoryStream memoryStream = new MemoryStream(StringToUTF8ByteArray(pXmlizedString));
                 XmlTextWriter xmlTextWriter = new XmlTextWriter(memoryStream, System.Text.Encoding.UTF8);
-                object retValue = xs.Deserialize(memoryStream);
-                pObject = retValue;
+                pObject = xs.Deserialize(memoryStream);
             }
             catch (Exception e)
             {

@@ -309,8 +309,7 @@ namespace PelveRix.EasyLanguage
             }
             if (impResult.executionStatus == importExecHints.importStep)
             {
-                string message = String.Format("Importing {0:s} : {1:d} ", atTypeOrMessage, atCount);
-                impResult.Message = message;
+                impResult.Message = String.Format("Importing {0:s} : {1:d} ", atTypeOrMessage, atCount);
             }
             if (impResult.executionStatus == importExecHints.importStep)
             {

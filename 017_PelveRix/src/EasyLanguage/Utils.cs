@@ -31,8 +31,7 @@ namespace PelveRix.EasyLanguage
 
         public static string GetEasyLanguageLibraryPath()
         {
-            string dllPath = Path.Combine(GeneralUtils.GetInstallDirectory(), "Program");
-            return dllPath;
+            return Path.Combine(GeneralUtils.GetInstallDirectory(), "Program");
         }
 
         /// <summary>
@@ -40,10 +39,9 @@ namespace PelveRix.EasyLanguage
         /// </summary>
         public static string GetBackupWorkareadDirectory()
         {
-            string workareaBackupLocation = GeneralUtils.GetApplicationDataDirectory()
+            return GeneralUtils.GetApplicationDataDirectory()
                                     + @"\EasyLanguage Workarea Backup\"
                                     + GeneralUtils.GetActiveConfigurationFull();
-            return workareaBackupLocation;
         }
 
         public static void BackupWorkarea()
