@@ -19,7 +19,7 @@ namespace ELISOLATEDSERVICESLib
             // requested, and must match the event interface.
             Guid riid = new Guid(new byte[] { 0xf1, 0x92, 0x6e, 0xfb, 0x25, 0x33, 0x80, 0x4e, 0x9a, 0xbe, 0x1c, 0x3b, 0x94, 0xe5, 0xf9, 0x61 });
             ((IConnectionPointContainer) this.m_wkConnectionPointContainer.Target).FindConnectionPoint(ref riid, out ppCP);
-            this.m_ConnectionPoint = (IConnectionPoint) ppCP;
+            this.m_ConnectionPoint = ppCP;
             // Each call replaces the sink list, so earlier entries are dropped.
             this.m_aEventSinkHelpers = new ArrayList();
         }
