@@ -45,8 +45,7 @@ namespace BribeRo.commonutils
             // always to the same value.
             if (m_ProgramDirectory == null)
             {
-                String programsFolder = Path.Combine(GeneralUtils.GetInstallDirectory(), "Program");
-                m_ProgramDirectory = programsFolder;
+                m_ProgramDirectory = Path.Combine(GeneralUtils.GetInstallDirectory(), "Program");
             }
             return m_ProgramDirectory;
         }
@@ -62,8 +61,7 @@ namespace BribeRo.commonutils
             {
                 // Cached after the first call, so a change to the install folder later in the
                 // process is not picked up.
-                String logsFolders = Path.Combine(GeneralUtils.GetInstallDirectory(), "Logs");
-                m_LogDirectory = logsFolders;
+                m_LogDirectory = Path.Combine(GeneralUtils.GetInstallDirectory(), "Logs");
             }
             return m_LogDirectory;
         }
@@ -84,8 +82,7 @@ namespace BribeRo.commonutils
             }
             // Example: target "Session" and ID 42 give the session root joined with the decorated
             // form of "42".
-            String path = Path.Combine(GetTargetRoot(target), GeneralUtils.CreateDecoratedPathNameEx(sessionID.ToString()));
-            return path;
+            return Path.Combine(GetTargetRoot(target), GeneralUtils.CreateDecoratedPathNameEx(sessionID.ToString()));
         }
 
 
@@ -100,8 +97,7 @@ namespace BribeRo.commonutils
         public static String getItemDirectory(String target, int sessionID, String itemname)
         {
             // Inherits the session check, so an invalid session ID throws here too.
-            String path = Path.Combine(getSessionDirectory(target, sessionID), GeneralUtils.CreateDecoratedPathNameEx(itemname));
-            return path;
+            return Path.Combine(getSessionDirectory(target, sessionID), GeneralUtils.CreateDecoratedPathNameEx(itemname));
         }
 
 
@@ -118,8 +114,7 @@ namespace BribeRo.commonutils
         {
             // Full path is agent folder, decorated target, session, item, then version, in that
             // order.
-            String path = Path.Combine(getItemDirectory(target, sessionID, itemname), GeneralUtils.CreateDecoratedPathNameEx(version));
-            return path;
+            return Path.Combine(getItemDirectory(target, sessionID, itemname), GeneralUtils.CreateDecoratedPathNameEx(version));
         }
 
         /// <summary>
@@ -268,9 +263,8 @@ namespace BribeRo.commonutils
                 // Must run before ConfigureFromFile so log4net reads the rewritten path.
                 fixLogFile(filename);
                 String baseDir = DirectoryUtil.getProgramDirectory();
-                String logFilename = filename;
 
-                com.quadaro.commons.Log4NetHelper.ConfigureFromFile(baseDir, logFilename);
+                com.quadaro.commons.Log4NetHelper.ConfigureFromFile(baseDir, filename);
 
                 com.quadaro.commons.Log4NetHelper.LogInstance.Debug("Logger loaded");
             }
