@@ -1,5 +1,4 @@
-// The data contracts and the generated client of this service that the other generated code names,
-// in the form the service model's generator writes them.
+// The package service's generated client and its data contracts.
 namespace StrategyNetworkProxy.proxies.packageservice {
     
     /// <remarks/>

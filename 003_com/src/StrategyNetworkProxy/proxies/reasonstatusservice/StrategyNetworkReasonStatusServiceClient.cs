@@ -1,5 +1,4 @@
-// The data contracts and the generated client of this service that the other generated code names,
-// in the form the service model's generator writes them.
+// The reason status service's generated client and its data contract.
 namespace StrategyNetworkProxy.proxies.reasonstatusservice {
     
     /// <remarks/>

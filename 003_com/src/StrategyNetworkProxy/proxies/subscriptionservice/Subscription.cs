@@ -1,5 +1,4 @@
-// The subscription service's data contracts that the generated code names, in the form the
-// service model's generator writes them.
+// The subscription service's data contracts Subscription and UserID.
 namespace StrategyNetworkProxy.proxies.subscriptionservice {
     
     /// <remarks/>
