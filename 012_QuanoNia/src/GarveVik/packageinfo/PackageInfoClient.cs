@@ -359,13 +359,13 @@ namespace GarveVik.packageinfo
         }
 
         /// <summary>
-        /// Dispatched through PackageReceivedInfoDelegateManager, which hands subscribers a COM
+        /// Dispatched through PackageReceivedInfoDelegateRunner, which hands subscribers a COM
         /// IStream instead of the byte array. That is why the public delegate is
         /// delReceivedInfo(id, object, length).
         /// </summary>
         internal void _ReceivedInfo(string uniqueID, byte[] information)
         {
-            receivedInfos.ExecuteT<PackageReceivedInfoDelegateManager>(new object[] { uniqueID, information });
+            receivedInfos.ExecuteT<PackageReceivedInfoDelegateRunner>(new object[] { uniqueID, information });
         }
         internal void _ReceivedError(string uniqueID, string error)
         {
@@ -378,7 +378,7 @@ namespace GarveVik.packageinfo
     /// consumers. The stream is valid only during the handler call, because the buffer is freed
     /// right after it.
     /// </summary>
-    class PackageReceivedInfoDelegateManager : GarveVik.commons.DelegateRunner
+    class PackageReceivedInfoDelegateRunner : GarveVik.commons.DelegateRunner
     {
         private static object lockNotifications = new object();
 
