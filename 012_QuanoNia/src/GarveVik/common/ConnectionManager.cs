@@ -66,8 +66,8 @@ namespace GarveVik.common
         {
             get
             {
-                Process[] name1 = Process.GetProcessesByName("QuanoNiaForms");
-                if (name1.GetLength(0) > 0)
+                Process[] agentProcesses = Process.GetProcessesByName("QuanoNiaForms");
+                if (agentProcesses.GetLength(0) > 0)
                 {
                     return true;
                 }
