@@ -38,9 +38,7 @@ namespace GarveVik
         }
         public static EndpointAddress getEndPointAddress(string address)
         {
-            EndpointAddress endPoint = new EndpointAddress(address);
-
-            return endPoint;
+            return new EndpointAddress(address);
         }
 
     }
