@@ -172,15 +172,15 @@ namespace GarveVik.applications
         {
             lock (lockkey)
             {
-                int retries = 0, retrytimes = 5;
-                bool luck = false;
+                int retries = 0, maxRetries = 5;
+                bool success = false;
 
-                while (!luck && retries < retrytimes)
+                while (!success && retries < maxRetries)
                 {
                     try
                     {
                         _InitializeProxy();
-                        luck = true;
+                        success = true;
                     }
                     catch (Exception ex)
                     {
@@ -191,7 +191,7 @@ namespace GarveVik.applications
                 }
 
                 // The singleton is kept with its subscribers; the next call rebuilds the proxy.
-                if (!luck)
+                if (!success)
                 {
                     //give up
                     Log4NetHelper.LogInstance.Error("Service could not be initialized");
