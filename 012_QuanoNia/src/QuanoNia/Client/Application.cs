@@ -627,12 +627,9 @@ namespace QuanoNia.Client
             // Null versions become an empty array so COM clients can always read Count.
             if (item.Versions != null)
             {
-                Version version;
-
                 foreach (BribeRo.datacontracts.subscriptions.Strategy componentVersion in item.Versions)
                 {
-                    version = new Version(componentVersion);
-                    versions.Add(version);
+                    versions.Add(new Version(componentVersion));
                 }
 
                 this.Vector.VVersions = versions.ToArray();

@@ -47,8 +47,7 @@ namespace QuanoNia.Client
             // Item.
             if (ItemRemoved != null)
             {
-                Item item2 = new Item(item);
-                ItemRemoved(item2);
+                ItemRemoved(new Item(item));
             }
         }
 
@@ -56,8 +55,7 @@ namespace QuanoNia.Client
         {
             if (ItemUpdated != null)
             {
-                Item item2 = new Item(item);
-                ItemUpdated(item2);
+                ItemUpdated(new Item(item));
             }
         }
 
@@ -65,8 +63,7 @@ namespace QuanoNia.Client
         {
             if (ItemAdded != null)
             {
-                Item item2 = new Item(item);
-                ItemAdded(item2);
+                ItemAdded(new Item(item));
             }
         }
 
@@ -167,8 +164,7 @@ namespace QuanoNia.Client
         {
             // The server ID goes into Type and DisplayTime goes into Time, and Status.ID and
             // Status.DisplayTime read them back from there.
-            Status status = new Status { Type = item.ID , Time = item.DisplayTime , Label = item.Label , Content = item.Content };
-            return status;
+            return new Status { Type = item.ID , Time = item.DisplayTime , Label = item.Label , Content = item.Content };
         }
         public QuanoNia.COM.IStatus LookupStatus(Int32 statusID)
         {
@@ -223,8 +219,7 @@ namespace QuanoNia.Client
                 List<Item> itemList = new List<Item>();
                 foreach (BribeRo.datacontracts.subscriptions.Item item in vItems)
                 {
-                    Item item2 = new Item(item);
-                    itemList.Add(item2);
+                    itemList.Add(new Item(item));
                 }
                 items.VItems = itemList.ToArray();
             }
@@ -236,8 +231,7 @@ namespace QuanoNia.Client
             get
             {
                 List<BribeRo.datacontracts.subscriptions.Item> list = GarveVik.items.ItemClient.Instance.getCurrentItems();
-                Items vItems = getItems(list);
-                return vItems;
+                return getItems(list);
             }
         }
 

@@ -29,8 +29,7 @@ namespace QuanoNia.Client
             // are not exposed directly.
             foreach (BribeRo.datacontracts.subscriptions.Component component in servVersion.Components)
             {
-                Component newComponent = new Component(component);
-                m_Components.Add(newComponent);
+                m_Components.Add(new Component(component));
             }
         }
         public string Status { get; set; }
