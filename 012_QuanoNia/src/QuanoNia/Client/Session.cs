@@ -146,7 +146,7 @@ namespace QuanoNia.Client
                         Dictionary<int, Status> statusesTemp = new Dictionary<int, Status> ();
                         foreach (BribeRo.datacontracts.subscriptions.Status item in status)
                         {
-                            Status newStatus = getStatusOfStatus(item);
+                            Status newStatus = getClientStatus(item);
                             // Add throws on a duplicate ID. Because the throw happens before the
                             // assignment below, a list with duplicates never gets cached.
                             statusesTemp.Add(newStatus.ID, newStatus);
@@ -160,7 +160,7 @@ namespace QuanoNia.Client
             }
         }
 
-        private Status getStatusOfStatus(BribeRo.datacontracts.subscriptions.Status item)
+        private Status getClientStatus(BribeRo.datacontracts.subscriptions.Status item)
         {
             // The server ID goes into Type and DisplayTime goes into Time, and Status.ID and
             // Status.DisplayTime read them back from there.
@@ -191,7 +191,7 @@ namespace QuanoNia.Client
                         // cleared and reloaded, so later calls can find the new id without another
                         // lookup.
                         var status2 = GarveVik.items.ItemClient.Instance.LookupStatus(statusID);
-                        status = getStatusOfStatus(status2);
+                        status = getClientStatus(status2);
                         statuses = null;
                         localStatuses = Statuses;// refresh the list
                     }
