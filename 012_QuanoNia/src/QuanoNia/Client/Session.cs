@@ -140,13 +140,13 @@ namespace QuanoNia.Client
             {
                 if (statuses == null)
                 {
-                    BribeRo.datacontracts.subscriptions.Status[] status = GarveVik.items.ItemClient.Instance.getAllStatuses();
-                    if (status.Length > 0)
+                    BribeRo.datacontracts.subscriptions.Status[] serverStatuses = GarveVik.items.ItemClient.Instance.getAllStatuses();
+                    if (serverStatuses.Length > 0)
                     {
                         Dictionary<int, Status> statusesTemp = new Dictionary<int, Status> ();
-                        foreach (BribeRo.datacontracts.subscriptions.Status item in status)
+                        foreach (BribeRo.datacontracts.subscriptions.Status serverStatus in serverStatuses)
                         {
-                            Status newStatus = getClientStatus(item);
+                            Status newStatus = getClientStatus(serverStatus);
                             // Add throws on a duplicate ID. Because the throw happens before the
                             // assignment below, a list with duplicates never gets cached.
                             statusesTemp.Add(newStatus.ID, newStatus);
@@ -160,11 +160,11 @@ namespace QuanoNia.Client
             }
         }
 
-        private Status getClientStatus(BribeRo.datacontracts.subscriptions.Status item)
+        private Status getClientStatus(BribeRo.datacontracts.subscriptions.Status serverStatus)
         {
             // The server ID goes into Type and DisplayTime goes into Time, and Status.ID and
             // Status.DisplayTime read them back from there.
-            return new Status { Type = item.ID , Time = item.DisplayTime , Label = item.Label , Content = item.Content };
+            return new Status { Type = serverStatus.ID , Time = serverStatus.DisplayTime , Label = serverStatus.Label , Content = serverStatus.Content };
         }
         public QuanoNia.COM.IStatus LookupStatus(Int32 statusID)
         {
@@ -190,8 +190,8 @@ namespace QuanoNia.Client
                         // An id missing from the cache is looked up on its own. The cache is then
                         // cleared and reloaded, so later calls can find the new id without another
                         // lookup.
-                        var status2 = GarveVik.items.ItemClient.Instance.LookupStatus(statusID);
-                        status = getClientStatus(status2);
+                        var serverStatus = GarveVik.items.ItemClient.Instance.LookupStatus(statusID);
+                        status = getClientStatus(serverStatus);
                         statuses = null;
                         localStatuses = Statuses;// refresh the list
                     }
@@ -241,16 +241,16 @@ namespace QuanoNia.Client
             {
                 try
                 {
-                    bool IsID = ID > 0;
+                    bool hasSessionID = ID > 0;
                     // hasStatuses is always true here, so readiness depends only on the session id
                     // and on whether a subscription has arrived.
                     bool hasStatuses = true;
-                    if (hasStatuses && IsID)
+                    if (hasStatuses && hasSessionID)
                     {
                         // The subscription is checked only after a positive session id has been
                         // confirmed.
-                        bool subscriptionID = GarveVik.items.ItemClient.Instance.SubscriptionReceived();
-                        return (IsID && subscriptionID && hasStatuses);
+                        bool subscriptionReceived = GarveVik.items.ItemClient.Instance.SubscriptionReceived();
+                        return (hasSessionID && subscriptionReceived && hasStatuses);
                     }
                     else
                         return false;
