@@ -9,15 +9,15 @@ namespace QuanoNia.COM
     [ComVisible(true), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), Guid("47C976E0-C208-4740-AC42-41212D3C34F0")]
     public interface IApplicationEvents
     {
-        [DispId(1)]
+        [DispId((int)EApplicationEventsDISPID.SessionChanged)]
         void SessionChanged();
-        [DispId(2)]
+        [DispId((int)EApplicationEventsDISPID.ReceivedPackageInfo)]
         void ReceivedPackageInfo(string uniqueID, object stream, int size);
-        [DispId(3)]
+        [DispId((int)EApplicationEventsDISPID.ReceivedPackageInfoError)]
         void ReceivedPackageInfoError(string uniqueID, string error);
-        [DispId(4)]
+        [DispId((int)EApplicationEventsDISPID.SessionInitialized)]
         void SessionInitialized();
-        [DispId(5)]
+        [DispId((int)EApplicationEventsDISPID.FeedStatusChanged)]
         void FeedStatusChanged(EFeedStatus feedStatus);
     }
 }

@@ -10,20 +10,20 @@ namespace QuanoNia.COM
     [ComVisible(true), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), Guid("348B9750-082F-4faa-BC72-0ADCAA1D2F2B")]
     public interface ISessionEvents
     {
-        [DispId(1)]
+        [DispId((int)ESessionEventsDISPID.ItemRemoved)]
         void ItemRemoved(Item item);
-        [DispId(2)]
+        [DispId((int)ESessionEventsDISPID.ItemAdded)]
         void ItemAdded(Item item);
-        [DispId(3)]
+        [DispId((int)ESessionEventsDISPID.ItemUpdated)]
         void ItemUpdated(Item item);
-        [DispId(100)]
+        [DispId((int)ESessionEventsDISPID.ItemVersionRemoved)]
         void ItemVersionRemoved(Item item, Version version);
         /// <summary>
-        /// 0x65 and 0x66 are 101 and 102, continuing the version-event range that starts at 100.
+        /// 101 and 102, continuing the version-event range that starts at 100.
         /// </summary>
-        [DispId(0x65)]
+        [DispId((int)ESessionEventsDISPID.ItemVersionAdded)]
         void ItemVersionAdded(Item item, Version version);
-        [DispId(0x66)]
+        [DispId((int)ESessionEventsDISPID.ItemVersionUpdated)]
         void ItemVersionUpdated(Item item, Version version);
     }
 }
