@@ -86,7 +86,7 @@ namespace GarveVik.commons
             {
                 delegates = new List<Delegate>(delegateList);
             }
-            var tds = delegates.Select(
+            var runs = delegates.Select(
                                      i =>
                                      {
                                          T t =
@@ -99,11 +99,11 @@ namespace GarveVik.commons
                                          return new DelegateUtils.NoParameter(t.Execute);
                                      }
                                  );
-            foreach (var item in tds)
+            foreach (var run in runs)
             {
                 // BeginInvoke runs each runner on a thread-pool thread, so one slow listener does
                 // not hold up the others.
-                item.BeginInvoke(null, null);
+                run.BeginInvoke(null, null);
             }
         }
     }
