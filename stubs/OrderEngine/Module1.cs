@@ -210,12 +210,12 @@ public static unsafe class Module1
 
     // ATL's COM pointer and _bstr_t helpers; there is no COM here, so a pointer slot is copied or
     // cleared and a string block's count is moved.
-    public static void agh(void* destination, void* source)
+    public static void CopyComPointer(void* destination, void* source)
     {
         *(int*)destination = *(int*)source;
     }
 
-    public static void agi(void* pointer)
+    public static void ReleaseComPointer(void* pointer)
     {
         *(int*)pointer = 0;
     }

@@ -14,13 +14,13 @@ namespace ATL
 		[SpecialName]
 		public unsafe static void CopyFrom(ComPointer* ptr, ComPointer* other)
 		{
-			Module1.agh(ptr, other);
+			Module1.CopyComPointer(ptr, other);
 		}
 
 		[SpecialName]
 		public unsafe static void Release(ComPointer* ptr)
 		{
-			Module1.agi(ptr);
+			Module1.ReleaseComPointer(ptr);
 		}
 	}
 }
