@@ -59,8 +59,8 @@ namespace QuadaRo.Domain.OX
                 m_managedAccounts = new CollectionProperty<SimpleClassProperty<string>>("Accounts");
                 // Reads a handle stored in the native model at byte offset 80 and points it at the
                 // new collection, so the native fill call below adds its items to that collection.
-                GCHandle p = GCHandle.FromIntPtr(new IntPtr(*((Int32*)((byte*)m_Model + 80))));
-                p.Target = m_managedAccounts;
+                GCHandle accountsHandle = GCHandle.FromIntPtr(new IntPtr(*((Int32*)((byte*)m_Model + 80))));
+                accountsHandle.Target = m_managedAccounts;
                 Module1.GetAccountsInternalWrapper(m_Model);
             }
             Accounts = m_managedAccounts;
@@ -250,10 +250,10 @@ namespace QuadaRo.Domain.OX
             }
         }
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool b)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // Native resources are released only when called with true.
-            if (b)
+            if (disposing)
             {
                 MixModeModelInternalWrapperDispose();
             }
