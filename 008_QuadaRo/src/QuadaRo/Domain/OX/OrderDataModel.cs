@@ -194,11 +194,10 @@ namespace QuadaRo.Domain.OX
             {
                 Module1.MixModeModelInternalWrapperNativeDispose(m_Model);
 
-                MixModeModel * pTemp = m_Model;
-                if (pTemp != null)
+                if (m_Model != null)
                 {
-                    Module1.MixModeModelInternalWrapperFinalize(pTemp);
-                    Module1.delete(pTemp);
+                    Module1.MixModeModelInternalWrapperFinalize(m_Model);
+                    Module1.delete(m_Model);
                 }
 
                 m_Model = null;
@@ -212,10 +211,9 @@ namespace QuadaRo.Domain.OX
                 }
                 m_managedOrder = null;
 
-                DispatcherTimer pObject = this.m_TimerObject;
-                if (pObject != null)
+                if (this.m_TimerObject != null)
                 {
-                    pObject.Stop();
+                    this.m_TimerObject.Stop();
                 }
             }
         }
@@ -236,13 +234,11 @@ namespace QuadaRo.Domain.OX
 
         private unsafe void OnDispatchTimerTick(Object sender, EventArgs e)
         {
-            MixModeModel * pMixModeModelInternalWrapper;
-            pMixModeModelInternalWrapper = m_Model;
+            MixModeModel* pMixMode = m_Model;
             // Ticks arriving after disposal find m_Model null and do nothing. Otherwise it runs
             // the native tick, then buying power, fills and quotes, in that order.
-            if (pMixModeModelInternalWrapper != null)
+            if (pMixMode != null)
             {
-                MixModeModel* pMixMode = pMixModeModelInternalWrapper;
                 Module1.MixModeModelOnDispatchTimerTick(pMixMode);
                 Module1.MixModeModelRefreshBuyPowerStatus(pMixMode);
                 Module1.FillInternalWrapper(pMixMode);
