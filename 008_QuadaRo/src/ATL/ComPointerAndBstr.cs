@@ -36,12 +36,12 @@ internal struct _bstr_t
 	{
 		// The first 4 bytes hold a pointer to the shared string data; the reference count lives 8
 		// bytes into that block.
-		int intPtr = *(int*)String;
-		*(int*)ptr = intPtr;
+		int bstrData = *(int*)String;
+		*(int*)ptr = bstrData;
 		// A null pointer means an empty string, so there is no count to bump.
-		if (intPtr != 0)
+		if (bstrData != 0)
 		{
-			Module1.InterlockedIncrement(intPtr + 8);
+			Module1.InterlockedIncrement(bstrData + 8);
 		}
 	}
 
