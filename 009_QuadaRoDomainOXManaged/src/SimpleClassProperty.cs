@@ -142,26 +142,26 @@ namespace QuadaRo.Domain.OX.Managed
             return (Value != null ? Value.GetHashCode() : 0) ^ Enable.GetHashCode();
         }
 
-        public bool Equals(SimpleClassProperty<T> price)
+        public bool Equals(SimpleClassProperty<T> other)
         {
-            if (ReferenceEquals(price, null))
+            if (ReferenceEquals(other, null))
             {
                 return false;
             }
 
-            if (ReferenceEquals(this, price))
+            if (ReferenceEquals(this, other))
             {
                 return true;
             }
 
-            if (GetType() != price.GetType())
+            if (GetType() != other.GetType())
             {
                 return false;
             }
 
             // With the class constraint, == on T compares references, so two distinct values that
             // are Equals-equal still make the wrappers unequal.
-            return (Value == price.Value) && (Enable == price.Enable);
+            return (Value == other.Value) && (Enable == other.Enable);
         }
         
     }

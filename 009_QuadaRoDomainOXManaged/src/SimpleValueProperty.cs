@@ -111,38 +111,38 @@ namespace QuadaRo.Domain.OX.Managed
             return (!_data.HasValue ? 0 : _data.GetHashCode()) ^ Enable.GetHashCode();
         }
 
-        public bool Equals(SimpleValueProperty<T> price)
+        public bool Equals(SimpleValueProperty<T> other)
         {
-            if (ReferenceEquals(price, null))
+            if (ReferenceEquals(other, null))
             {
                 return false;
             }
 
-            if (ReferenceEquals(this, price))
+            if (ReferenceEquals(this, other))
             {
                 return true;
             }
 
-            if (GetType() != price.GetType())
+            if (GetType() != other.GetType())
             {
                 return false;
             }
 
             // A set side and an unset side are never equal. Together with the next check, this
             // ensures _data.Value below is read only when both are set.
-            if (!_data.HasValue && price.HasValue)
+            if (!_data.HasValue && other.HasValue)
             {
                 return false;
             }
 
-            if (_data.HasValue && !price.HasValue)
+            if (_data.HasValue && !other.HasValue)
             {
                 return false;
             }
 
-            if ( ( (!_data.HasValue && !price.HasValue) ||
-                  _data.Value.CompareTo(price.Value) == 0 ) && 
-                (Enable == price.Enable))
+            if ( ( (!_data.HasValue && !other.HasValue) ||
+                  _data.Value.CompareTo(other.Value) == 0 ) && 
+                (Enable == other.Enable))
             {
                 return true;
             }
