@@ -162,8 +162,7 @@ namespace QuadaRo.CustomTradeBar.Applications.ViewModels
         #region property changed
         private void Category_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            string assetClass = AssetClassFromCategoryInt(Order.MarketData.Category);
-            _currentAssetClass = assetClass;
+            _currentAssetClass = AssetClassFromCategoryInt(Order.MarketData.Category);
         }
 
         private void PositionQuantity_PropertyChanged(object sender, PropertyChangedEventArgs e)
