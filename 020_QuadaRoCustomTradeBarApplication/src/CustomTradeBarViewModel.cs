@@ -788,9 +788,9 @@ namespace QuadaRo.CustomTradeBar.Applications.ViewModels
             // call made here.
             foreach (var account in this._accounts.Value)
             {
-                var a = new AccountViewModel();
-                a.AccountId = account.Value;
-                this.AccountList.Add(a);
+                var accountViewModel = new AccountViewModel();
+                accountViewModel.AccountId = account.Value;
+                this.AccountList.Add(accountViewModel);
             }
             // The backing field is cleared directly, without going through the setter. The next
             // CurrentAccountId assignment then always counts as a change and writes BrokerID
