@@ -576,9 +576,9 @@ namespace QuadaRo.CustomTradeBar.Applications.ViewModels
         #endregion
 
         #region methods
-        private void ExecuteSendOrder(object obj)
+        private void ExecuteSendOrder(object button)
         {
-            Properties.PropertyBag.Populate(obj as DependencyObject);
+            Properties.PropertyBag.Populate(button as DependencyObject);
 
             // For currency instruments the side picked in the toolbar chooses between BuyState and
             // SellState, so the order goes out with the specific buy or sell variant chosen in the
@@ -626,7 +626,7 @@ namespace QuadaRo.CustomTradeBar.Applications.ViewModels
                 {
                     // When no auto price is set, the limit price is taken from whichever quote the
                     // button's bindings show. Ask wins when both Ask and Bid are bound.
-                    DependencyObject dependencyObject = obj as DependencyObject;
+                    DependencyObject dependencyObject = button as DependencyObject;
                     IEnumerable<string> properties = dependencyObject.EnumerateBindingPaths();
                     bool hasAsk = properties.Contains("Order.MarketData.Ask.StringValue");
                     bool hasBid = properties.Contains("Order.MarketData.Bid.StringValue");
@@ -656,16 +656,16 @@ namespace QuadaRo.CustomTradeBar.Applications.ViewModels
             }
         }
 
-        private bool CanSendOrder(object obj)
+        private bool CanSendOrder(object button)
         {
-            if (obj == null || !(obj is DependencyObject))
+            if (button == null || !(button is DependencyObject))
             {
                 return false;
             }
 
             // Populate fills the shared PropertyBag from the button's attached properties. Execute
             // relies on this same bag, so Execute populates it again before reading it.
-            if (!Properties.PropertyBag.Populate(obj as DependencyObject))
+            if (!Properties.PropertyBag.Populate(button as DependencyObject))
             {
                 return false;
             }
@@ -704,9 +704,9 @@ namespace QuadaRo.CustomTradeBar.Applications.ViewModels
             return (int)Quantity;
         }
 
-        private void ExecuteSetQuantity(object obj)
+        private void ExecuteSetQuantity(object button)
         {
-            DependencyObject dependencyObject = obj as DependencyObject;
+            DependencyObject dependencyObject = button as DependencyObject;
             object localValue = dependencyObject.ReadLocalValue(Properties.QuantityProperty);
             if (localValue == DependencyProperty.UnsetValue)
             {
@@ -720,13 +720,13 @@ namespace QuadaRo.CustomTradeBar.Applications.ViewModels
             }
         }
 
-        private bool CanSetQuantity(object obj)
+        private bool CanSetQuantity(object button)
         {
-            if (obj == null || !(obj is DependencyObject))
+            if (button == null || !(button is DependencyObject))
             {
                 return false;
             }
-            DependencyObject dependencyObject = obj as DependencyObject;
+            DependencyObject dependencyObject = button as DependencyObject;
             try
             {
                 object localValue = dependencyObject.ReadLocalValue(Properties.QuantityProperty);
