@@ -184,7 +184,7 @@ namespace Tests
             try
             {
                 network.SetSession(1501);
-                new Schedueler().Execute();
+                new Scheduler().Execute();
             }
             finally
             {

@@ -38,7 +38,7 @@ namespace ElveRix
 
        
 
-        public Schedueler scheduler = new Schedueler();
+        public Scheduler scheduler = new Scheduler();
 
         public void StartScheduler()
         {

@@ -18,7 +18,7 @@ namespace ElveRix
     /// connection failures through the events below, which may fire on a timer or thread-pool
     /// thread.
     /// </summary>
-    public class Schedueler 
+    public class Scheduler 
     {
         public delegate void UserPromptError(string caption, string content, string advancedContent);
         private event UserPromptError m_UserPromptBox;
