@@ -237,7 +237,7 @@ namespace Tests
             ItemSingleton.Instance.ItemUpdated += onUpdated;
             ItemSingleton.Instance.ItemRemoved += onRemoved;
             ItemSingleton.Instance.VersionDownloadUpdated += onVersionUpdated;
-            ItemSingleton.Instance.VersionDowloadRemoved += onVersionRemoved;
+            ItemSingleton.Instance.VersionDownloadRemoved += onVersionRemoved;
             try
             {
                 ItemSingleton.Instance.processSubscriptionInformation();
@@ -247,7 +247,7 @@ namespace Tests
                 ItemSingleton.Instance.ItemUpdated -= onUpdated;
                 ItemSingleton.Instance.ItemRemoved -= onRemoved;
                 ItemSingleton.Instance.VersionDownloadUpdated -= onVersionUpdated;
-                ItemSingleton.Instance.VersionDowloadRemoved -= onVersionRemoved;
+                ItemSingleton.Instance.VersionDownloadRemoved -= onVersionRemoved;
             }
 
             Assert.Equal(new[] { "version updated 602", "version removed 601", "updated Range Kit", "version removed 603", "removed Gap Pack" }, events);

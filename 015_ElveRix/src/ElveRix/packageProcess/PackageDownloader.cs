@@ -52,7 +52,7 @@ namespace ElveRix.packageProcess
 
                             // attaching the version added and removed events to it
                             subscriptionsInstance.VersionDownloadAdded += m_Instance.VersionAdded;
-                            subscriptionsInstance.VersionDowloadRemoved += m_Instance.VersionRemoved;
+                            subscriptionsInstance.VersionDownloadRemoved += m_Instance.VersionRemoved;
                             subscriptionsInstance.VersionDownloadUpdated += m_Instance.VersionUpdated;
                             ApplicationSingleton.Instance.SessionChanged += m_Instance.Instance_SessionChanged;
                             m_Instance.lastSessionID = ApplicationSingleton.Instance.getSessionID();

@@ -83,7 +83,7 @@ namespace ElveRix.subscriptions
         /// session they belong to, so that their packages are processed.
         /// </summary>
         public event delVersionDownloadChanged VersionDownloadAdded;
-        public event delVersionDownloadChanged VersionDowloadRemoved;
+        public event delVersionDownloadChanged VersionDownloadRemoved;
         public event delVersionDownloadChanged VersionDownloadUpdated;
 
         /// <summary>
@@ -276,7 +276,7 @@ namespace ElveRix.subscriptions
                 items.Remove(item.Name);
                 foreach (Strategy version in item.Versions)
                 {
-                    raise(VersionDowloadRemoved, sessionID, item, version);
+                    raise(VersionDownloadRemoved, sessionID, item, version);
                 }
                 raise(ItemRemoved, item);
                 ItemRemovedQueue.notifyCallbacks(item);
@@ -326,7 +326,7 @@ namespace ElveRix.subscriptions
             foreach (Strategy version in item.Versions.Where(version => !subscriptions.Any(subscription => subscription.StrategyID == version.StrategyID)).ToList())
             {
                 item.Versions.Remove(version);
-                raise(VersionDowloadRemoved, sessionID, item, version);
+                raise(VersionDownloadRemoved, sessionID, item, version);
                 VersionRemovedQueue.notifyCallbacks(item, version);
                 changed = true;
             }
