@@ -317,8 +317,8 @@ namespace BribeRo.serviceinterfaces.packageinfo
         /// </summary>
         private void DispatchInfo(string uniqueID, byte[] information)
         {
-            delReceivedInfo andela2 = new delReceivedInfo(_DispatchInfo);
-            andela2.BeginInvoke(uniqueID, information, null, null);
+            delReceivedInfo infoDispatcher = new delReceivedInfo(_DispatchInfo);
+            infoDispatcher.BeginInvoke(uniqueID, information, null, null);
         }
 
         private void _DispatchInfo(string uniqueID, byte[] information)
@@ -342,8 +342,8 @@ namespace BribeRo.serviceinterfaces.packageinfo
 
         private void DispatchError(string uniqueID, string error)
         {
-            delReceivedError andela = new delReceivedError(_DispatchError);
-            andela.BeginInvoke(uniqueID, error, null, null);
+            delReceivedError errorDispatcher = new delReceivedError(_DispatchError);
+            errorDispatcher.BeginInvoke(uniqueID, error, null, null);
         }
 
         private void _DispatchError(string uniqueID, string error)
@@ -366,8 +366,8 @@ namespace BribeRo.serviceinterfaces.packageinfo
 
         private void DispatchRequest(string uniqueID)
         {
-            delRequestInfo andela3 = new delRequestInfo(_DispatchRequest);
-            andela3.BeginInvoke(uniqueID, null, null);
+            delRequestInfo requestDispatcher = new delRequestInfo(_DispatchRequest);
+            requestDispatcher.BeginInvoke(uniqueID, null, null);
         }
 
         private void _DispatchRequest(string uniqueID)
@@ -505,9 +505,9 @@ namespace BribeRo.serviceinterfaces.packageinfo
         /// </summary>
         public void Request(int sessionID, string uniqueID)
         {
-            RequestInfo delReceived = null;
-            delReceived = new RequestInfo(request);
-            delReceived.BeginInvoke(sessionID, uniqueID, new AsyncCallback(Callback), null);
+            RequestInfo requestInvoker = null;
+            requestInvoker = new RequestInfo(request);
+            requestInvoker.BeginInvoke(sessionID, uniqueID, new AsyncCallback(Callback), null);
         }
     }
 }
