@@ -28,7 +28,7 @@ namespace BribeRo.serviceinterfaces.packageinfo
         protected static PackageInfoSingleton m_Instance = null;
         protected static object lockkey = new object();
 
-        private int lastSesssionID = -1;
+        private int lastSessionID = -1;
 
         /// <summary>
         /// Maps a session ID to cached package bytes. A null value means a fetch is needed. A
@@ -128,12 +128,12 @@ namespace BribeRo.serviceinterfaces.packageinfo
 
         private int getLastSessionID()
         {
-            return lastSesssionID;
+            return lastSessionID;
         }
 
         private void Instance_SessionChanged(int newID)
         {
-            lastSesssionID = newID;
+            lastSessionID = newID;
             setMissingInformation(newID, null);
         }
 
