@@ -53,7 +53,7 @@ namespace ElveRix.callbacksubscriptions
         /// </summary>      
         public static T getCurrentCallback()
         {
-            T lResult = (T)OperationContext.Current.GetCallbackChannel<T>();
+            T lResult = OperationContext.Current.GetCallbackChannel<T>();
             if (lResult == null)
                 throw new InvalidOperationException("There is not callback in the context");
             return lResult;
