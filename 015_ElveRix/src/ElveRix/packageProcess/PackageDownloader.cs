@@ -189,8 +189,7 @@ namespace ElveRix.packageProcess
                     if (filesInDirectory)
                     {
                         //all components within this package are already staged in EL
-                        bool arealreadyy = AreComponentsAlreadyImported(version, ItemSingleton.Instance.missingComponents);
-                        if (arealreadyy)
+                        if (AreComponentsAlreadyImported(version, ItemSingleton.Instance.missingComponents))
                         {
                             // modify the status	
                             ItemSingleton.Instance.UpdateStatus(version, VersionStatus.Ready);
@@ -434,24 +433,20 @@ namespace ElveRix.packageProcess
 
         protected static string GetSampleWorkspaceName(Strategy version)
         {
-            string filePath = GeneralUtils.CreateDecoratedPathNameEx(version.Name) + "_" + ApplicationSingleton.Instance.getSessionID().ToString();
-            return filePath;
+            return GeneralUtils.CreateDecoratedPathNameEx(version.Name) + "_" + ApplicationSingleton.Instance.getSessionID().ToString();
         }
 
         public static string GetSampleWorkspaceFullPath(Strategy version)
         {
             String myWorkDir = Path.Combine(GeneralUtils.GetInstallDirectory(), "MyWork");
             string filePath = GetSampleWorkspaceName(version) + ".tsw";
-            string strWorkspaceLocation = Path.Combine(myWorkDir, filePath);
-            return strWorkspaceLocation;
+            return Path.Combine(myWorkDir, filePath);
         }
 
         public static bool HasWorkspace(Strategy targetVersion)
         {
-            bool hasWorkspace = false;
             string strWorkspaceLocation = GetSampleWorkspaceFullPath(targetVersion);
-            hasWorkspace = File.Exists(strWorkspaceLocation);
-            return hasWorkspace;
+            return File.Exists(strWorkspaceLocation);
         }
 
         protected static string GetSampleWorkspaceOriginalLocation(Strategy version)
