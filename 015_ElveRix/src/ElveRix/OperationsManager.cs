@@ -5,6 +5,7 @@ using System.Threading;
 using BribeRo.commonutils;
 using com.quadaro.commons;
 using System.Diagnostics;
+using BribeRo.datacontracts.enumerations;
 
 namespace ElveRix
 {
@@ -73,7 +74,7 @@ namespace ElveRix
         {
             // A feed status of 0 triggers the same stop and restart with the current session. The
             // half-second wait runs on the thread that raised the event.
-            if (feedStatus == 0)
+            if (feedStatus == (int)EFeedStatus.FEED_STATUS_CONNECTED)
             {
                 Thread.Sleep(500);
                 Log4NetHelper.LogInstance.Info("Feed Status changed on the operation manager " + feedStatus);

@@ -6,6 +6,7 @@ using ElveRix.subscriptions;
 using BribeRo.serviceinterfaces;
 using ElveRix.packageProcess;
 using PelveRix.EasyLanguage;
+using BribeRo.datacontracts.enumerations;
 
 namespace ElveRix.applications
 {
@@ -41,7 +42,7 @@ namespace ElveRix.applications
                 m_closing = value;
                 // Setting closing back to false resets feed status to 2 and session to -1, and
                 // each of these sends a change notice if the value differs.
-                if (value == false) { Instance.setFeedStatus(2); Instance.setSessionID(-1); }
+                if (value == false) { Instance.setFeedStatus((int)EFeedStatus.FEED_STATUS_NOT_CONNECTED); Instance.setSessionID(-1); }
             }
             get
             {
@@ -165,7 +166,7 @@ namespace ElveRix.applications
         /// <summary>
         /// The starting value 2 matches the value that closing = false resets to.
         /// </summary>
-        private int feedStatus = 2;
+        private int feedStatus = (int)EFeedStatus.FEED_STATUS_NOT_CONNECTED;
         private SubscriptionQueue<IApplicationCallback> FeedStatusQueue = new SubscriptionQueue<IApplicationCallback>("OnFeedStatusChanged");
 
         #endregion
