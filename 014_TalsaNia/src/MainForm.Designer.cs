@@ -96,7 +96,7 @@ namespace TalsaNia
             this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
             this.Text = "Strategy Network Services";
             this.WindowState = System.Windows.Forms.FormWindowState.Minimized;
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.Load += new System.EventHandler(this.MainForm_Load);
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.MainForm_FormClosing);
             this.contextMenuShowNotifications.ResumeLayout(false);
             this.contextMenuStripTray.ResumeLayout(false);

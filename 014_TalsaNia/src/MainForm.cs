@@ -176,7 +176,7 @@ namespace TalsaNia
         /// are hooked. The offline dialog is shown last and stays up until a feed status or session
         /// change replaces it.
         /// </summary>
-        private void Form1_Load(object sender, EventArgs e)
+        private void MainForm_Load(object sender, EventArgs e)
         {
             ShowIcon = false;
             ShowInTaskbar = false;
