@@ -302,7 +302,7 @@ namespace TalsaNia
 
         }
 
-        private StatusObject getStatatusObjectOfReasonStatus(BribeRo.datacontracts.subscriptions.Status rstatus)
+        private StatusObject getStatusObjectOfReasonStatus(BribeRo.datacontracts.subscriptions.Status rstatus)
         {
             StatusObject newStatusObject = new StatusObject()
             {
@@ -323,7 +323,7 @@ namespace TalsaNia
             StatusObject ret = null;
             BribeRo.datacontracts.subscriptions.Status retStatus = ItemSingleton.Instance.getStatusByID(statusID);
             if (retStatus != null)
-                ret = getStatatusObjectOfReasonStatus(retStatus);
+                ret = getStatusObjectOfReasonStatus(retStatus);
             return ret;
         }
 
