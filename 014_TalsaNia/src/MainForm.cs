@@ -739,7 +739,7 @@ namespace TalsaNia
                     BeginInvoke(new DelayShowDelegate(agentUI.ShowConnectingDialog), new object[] { false });
                 }
 
-                Delegate x = new MarkAsActiveDelegate(agentUI.MarkItemAsActive);
+                Delegate markItem = new MarkAsActiveDelegate(agentUI.MarkItemAsActive);
                
                 // connectingDialogClosed stays false only on the Extended path, so only that path
                 // looks up an expiration label. The test reads version.StatusValue, not the status
@@ -751,18 +751,18 @@ namespace TalsaNia
                     expirationStatus = lookupStatus(version.StatusID);
                     if (expirationStatus.Label.Contains("Expired"))
                     {
-                        x = new MarkItemAsExpiringExpired(agentUI.MarkItemAsExpired);
+                        markItem = new MarkItemAsExpiringExpired(agentUI.MarkItemAsExpired);
                         itemInfo.status = Status.Expired;
                     }
                     else if (expirationStatus.Label.Contains("AboutToExpire"))
                     {
-                        x = new MarkItemAsExpiringExpired(agentUI.MarkItemAsExpiring);
+                        markItem = new MarkItemAsExpiringExpired(agentUI.MarkItemAsExpiring);
                         itemInfo.status = Status.ExpiringSoon;
                     }
                 }
 
-                if (x != null)
-                    BeginInvoke(x, new object[] { itemInfo });
+                if (markItem != null)
+                    BeginInvoke(markItem, new object[] { itemInfo });
             }
 
         }
