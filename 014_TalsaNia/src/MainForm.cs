@@ -349,7 +349,7 @@ namespace TalsaNia
                     // We have a case where the version status of active returned from the webservice.
                     // But the strategy item is listed as expired.  So we need to handle it by looking up
                     // the expiration status and override the version's active status
-                    if (version.StatusID > 1)
+                    if (version.StatusID > (int)VersionStatusExtendedDefaults.Normal)
                     {
                         StatusObject expirationStatus = null;
                         expirationStatus = lookupStatus(version.StatusID);
