@@ -91,8 +91,7 @@ namespace TalsaNia
         {
             // Returns a copy of the values, so clearing the dictionary later does not empty the
             // returned list.
-            List<RecentItemInformation> retList = new List<RecentItemInformation>(_recentlyDownloaded.Values);
-            return retList;
+            return new List<RecentItemInformation>(_recentlyDownloaded.Values);
         }
 
         private void clearAllRecentInformation()
@@ -304,14 +303,13 @@ namespace TalsaNia
 
         private StatusObject getStatusObjectOfReasonStatus(BribeRo.datacontracts.subscriptions.Status rstatus)
         {
-            StatusObject newStatusObject = new StatusObject()
+            return new StatusObject()
             {
                 ID = rstatus.ID,
                 Content = rstatus.Content,
                 DisplayTime = rstatus.DisplayTime,
                 Label = rstatus.Label
             };
-            return newStatusObject;
         }
 
         /// <summary>
@@ -491,7 +489,6 @@ namespace TalsaNia
         {
             if (logForm != null)
             {
-                TraceEventType type = eventType;
                 logForm.Add(text, eventType);
             }
         }
@@ -540,8 +537,7 @@ namespace TalsaNia
         private void agentApplication_FeedStatusChanged(int newStatus)
         {
             // The int is cast without range checking, so an undefined value is stored as it is.
-            EFeedStatus status = (EFeedStatus)newStatus;
-            FeedStatus = status;
+            FeedStatus = (EFeedStatus)newStatus;
             BeginInvoke(new DelegateUtils.NoParameter(UpdateFeedStatus));
         }
 
